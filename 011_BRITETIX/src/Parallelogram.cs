@@ -1,0 +1,11 @@
+using System.Drawing;
+
+namespace BRITETIX
+{
+    internal static class Parallelogram
+    {
+        public static PointF[] k;
+
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace BRITETIX.SpriteEngine1
+  {
+  /// <summary>
+  /// Has no members.
+  /// </summary>
+  public class PerLayerSpriteDetails
+    {
+    }
+  }
