@@ -154,7 +154,7 @@ namespace BRITETIX.AudiereUtilities
 			{
 				return;
 			}
-			Sound = Audiere.OpenSoundEffect(Device, Filename, SoundEffectType.Single);
+			Sound = Audiere.OpenSoundEffect(Device, Filename, SoundEffectType.SINGLE);
 			List.Add(SoundName, Sound);
 		}
 		public void Add(string Filename, string SoundName)

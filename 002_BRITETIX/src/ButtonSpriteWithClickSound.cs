@@ -36,7 +36,7 @@ namespace BRITETIX {
         /// The sound plays only when the sprite engine sits on a SimpleSpriteEngineApplicationForm.
         /// It is started before base.OnClick, so it begins before any click handler runs.
         /// </summary>
-        protected override void OnClick(SpriteEngineMouseEventArgs e) {
+        protected internal override void OnClick(SpriteEngineMouseEventArgs e) {
             if (SpriteEngine != null) {
                 Control c = SpriteEngine.Parent;
                 if (c != null) {

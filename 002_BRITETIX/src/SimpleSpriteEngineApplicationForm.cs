@@ -4,10 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 
-using BRITETIX.GraphicUtilities;
 
-using BRITETIX.FileUtilities;
-using BRITETIX.XmlUtilities;
 
 
 using BRITETIX.SpriteEngine1;
@@ -256,11 +253,11 @@ namespace BRITETIX {
             do {
                 playButtonFilename = "play button " + playButtonIndex;
                 playButtonFilename =
-                        FileUtilities.FileUtilities.FindFileWithOneOfTheseExtensions(
+                        FileUtilities.FindFileWithOneOfTheseExtensions(
                                     MenuPageFolder, playButtonFilename, GraphicFileExtensions);
                 if (playButtonFilename == "" && playButtonIndex == 1) {
                     playButtonFilename =
-                            FileUtilities.FileUtilities.FindFileWithOneOfTheseExtensions(
+                            FileUtilities.FindFileWithOneOfTheseExtensions(
                                         MenuPageFolder, "play button", GraphicFileExtensions);
                 }
                 if (playButtonFilename != "") {
@@ -279,27 +276,27 @@ namespace BRITETIX {
             if (Configuration == null) {
                 return;
             }
-            XmlNode menuNode = XmlUtilities.XmlUtilities.FindXmlNodeByPath(Configuration, "Configuration/Menu");
-            XmlNode exitButtonNode = XmlUtilities.XmlUtilities.FindXmlNodeByPath(menuNode, "ExitButton");
-            XmlNode helpButtonNode = XmlUtilities.XmlUtilities.FindXmlNodeByPath(menuNode, "HelpButton");
+            XmlNode menuNode = XmlUtilities.FindXmlNodeByPath(Configuration, "Configuration/Menu");
+            XmlNode exitButtonNode = XmlUtilities.FindXmlNodeByPath(menuNode, "ExitButton");
+            XmlNode helpButtonNode = XmlUtilities.FindXmlNodeByPath(menuNode, "HelpButton");
 
             // The current coordinate is passed as the fallback, so a missing node or attribute
             // leaves that axis unchanged.
-            MenuExitButton.X = XmlUtilities.XmlUtilities.ReadNumericAttributeValueDef(exitButtonNode, "X", MenuExitButton.X);
-            MenuExitButton.Y = XmlUtilities.XmlUtilities.ReadNumericAttributeValueDef(exitButtonNode, "Y", MenuExitButton.Y);
-            MenuHelpButton.X = XmlUtilities.XmlUtilities.ReadNumericAttributeValueDef(helpButtonNode, "X", MenuHelpButton.X);
-            MenuHelpButton.Y = XmlUtilities.XmlUtilities.ReadNumericAttributeValueDef(helpButtonNode, "Y", MenuHelpButton.Y);
+            MenuExitButton.X = XmlUtilities.ReadNumericAttributeValueDef(exitButtonNode, "X", MenuExitButton.X);
+            MenuExitButton.Y = XmlUtilities.ReadNumericAttributeValueDef(exitButtonNode, "Y", MenuExitButton.Y);
+            MenuHelpButton.X = XmlUtilities.ReadNumericAttributeValueDef(helpButtonNode, "X", MenuHelpButton.X);
+            MenuHelpButton.Y = XmlUtilities.ReadNumericAttributeValueDef(helpButtonNode, "Y", MenuHelpButton.Y);
             for (int i = 0; i != MenuPlayButtons.Count; i++) {
                 ButtonSpriteWithClickSound playButton2 = MenuPlayButtons[i];
                 // Nodes are named PlayButton1, PlayButton2 and so on to match the button order.
                 // The first button also accepts a plain PlayButton node.
                 string playButtonNodeName = "PlayButton" + (i + 1);
-                XmlNode playButtonNode = XmlUtilities.XmlUtilities.FindXmlNodeByPath(menuNode, playButtonNodeName);
+                XmlNode playButtonNode = XmlUtilities.FindXmlNodeByPath(menuNode, playButtonNodeName);
                 if (playButtonNode == null && i == 0) {
-                    playButtonNode = XmlUtilities.XmlUtilities.FindXmlNodeByPath(menuNode, "PlayButton");
+                    playButtonNode = XmlUtilities.FindXmlNodeByPath(menuNode, "PlayButton");
                 }
-                playButton2.X = XmlUtilities.XmlUtilities.ReadNumericAttributeValueDef(playButtonNode, "X", playButton2.X);
-                playButton2.Y = XmlUtilities.XmlUtilities.ReadNumericAttributeValueDef(playButtonNode, "Y", playButton2.Y);
+                playButton2.X = XmlUtilities.ReadNumericAttributeValueDef(playButtonNode, "X", playButton2.X);
+                playButton2.Y = XmlUtilities.ReadNumericAttributeValueDef(playButtonNode, "Y", playButton2.Y);
             }
 
         }

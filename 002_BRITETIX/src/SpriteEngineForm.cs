@@ -601,7 +601,7 @@ namespace BRITETIX
         protected virtual void CreateSpriteSpaces()
         {
             // The engine already provides sprite space 0. It is named here rather than created.
-            InitialSpriteSpace = SpriteEngine.get_SpriteSpaces(0);
+            InitialSpriteSpace = SpriteEngine.SpriteSpaces[0];
             InitialSpriteSpace.Name = "InitialSpriteSpace";
         }
 

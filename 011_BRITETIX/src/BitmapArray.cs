@@ -28,7 +28,8 @@ namespace BRITETIX
 		/// <summary>
 		/// The value is a packed ARGB int, with alpha in the high byte and blue in the low byte.
 		/// </summary>
-		[IndexerName("Pixels")]
+		public BitmapArray Pixels => this;
+
 		public int this[int x, int y]
 		{
 			get
@@ -41,7 +42,6 @@ namespace BRITETIX
 			}
 		}
 
-		[IndexerName("Pixels")]
 		public int this[int index]
 		{
 			get
@@ -306,7 +306,7 @@ namespace BRITETIX
 		/// and does nothing. Errors are rethrown only when disposing is true, and are swallowed
 		/// otherwise.
 		/// </summary>
-		public override void Dispose(bool disposing)
+		protected override void Dispose(bool disposing)
 		{
 			try
 			{

@@ -524,8 +524,8 @@ namespace Jigsaw
 							{
 								// if inside the boundaries of the puzzle, draw
 								// the pixel that corresponds to the basic puzzle.
-								outer.set_Pixels(X, Y,
-									PuzzleBitmapArray.get_Pixels(Xindex, Yindex));
+								outer[X, Y] =
+									PuzzleBitmapArray[Xindex, Yindex];
 							} // if
 							else
 							{

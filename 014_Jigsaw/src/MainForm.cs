@@ -272,7 +272,7 @@ namespace Jigsaw
       SpriteEngine.AddTimeline(false);
 
       Timeline = SpriteEngine.Timelines[0];
-      SpriteEngine.DiagnosticDisplayMode = DiagnosticDisplayMode.None;
+      SpriteEngine.DiagnosticDisplayMode = DiagnosticDisplayMode.NormalDisplay;
 
       CreateSpriteSpaces();
       CreateSpriteEngineLayers();

@@ -11,7 +11,7 @@ namespace ManagedAudiere
 		public List<string> extensions;
 	}
 
-	public class Audiere
+	public partial class Audiere
 	{
 		public static int GetSampleSize(SampleFormat format)
 		{

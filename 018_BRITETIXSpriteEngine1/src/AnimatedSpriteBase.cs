@@ -4,7 +4,6 @@ namespace BRITETIX.SpriteEngine1 {
 	using System.Windows.Forms;
 	using System.Xml.Serialization;
 	using BRITETIX.SpriteEngine1;
-	using BRITETIX.GenericTypes1;
 
 	/// <summary>
 	/// Base for sprites whose shown frame is driven by a timeline.

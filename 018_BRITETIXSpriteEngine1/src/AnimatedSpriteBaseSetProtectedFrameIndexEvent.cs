@@ -4,7 +4,6 @@ namespace BRITETIX.SpriteEngine1 {
 	using System.Windows.Forms;
 	using System.Xml.Serialization;
 	using BRITETIX.SpriteEngine1;
-	using BRITETIX.GenericTypes1;
 
 	using BRITETIX.SpriteEngine1.TimelineEvents;
 	/// <summary>

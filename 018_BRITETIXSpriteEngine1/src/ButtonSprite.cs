@@ -1,6 +1,4 @@
 using System;
-using Borland.Delphi;
-using Borland.Delphi.System;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using Color = System.Drawing.Color;

@@ -51,6 +51,11 @@ public class ColorControlSpriteContainer : SpriteContainer
     UpdateAbsoluteColorValuesUsingParentsAbsoluteColorValues();
   }
 
+  public ColorControlSpriteContainer(SpriteContainer _Parent) : this()
+  {
+    Parent = _Parent;
+  }
+
   /// <summary>
   /// Each absolute value is the own factor times the parent's absolute value. For example, alpha
   /// 0.5 under a parent with absolute alpha 0.4 gives 0.2. Without a colour-controlling parent, or

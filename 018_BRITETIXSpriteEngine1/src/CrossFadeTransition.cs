@@ -65,7 +65,7 @@ namespace BRITETIX.SpriteEngine1
 				float blue = Sprite.AbsoluteBlue * Layer.Blue;
 				float alpha = Sprite.AbsoluteAlpha * Layer.Alpha;
 
-				r = new RectangleF(0, 0, Sprite.FinalWidth, Sprite.FinalHeight);
+				r = new RectangleF(0, 0, (float)Sprite.FinalWidth, (float)Sprite.FinalHeight);
 
 				if (Image1 != null)
 				{

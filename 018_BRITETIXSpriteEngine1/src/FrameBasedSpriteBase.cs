@@ -5,7 +5,6 @@ namespace BRITETIX.SpriteEngine1 {
 	using System.Windows.Forms;
 	using System.Xml.Serialization;
 	using BRITETIX.SpriteEngine1;
-	using BRITETIX.GenericTypes1;
 
 	/// <summary>
 	/// Sprite that shows one of two frames, or blends them through a transition. Each frame comes
@@ -146,7 +145,7 @@ namespace BRITETIX.SpriteEngine1 {
 				if (frameToUse != null) {
 					image = frameToUse.Image;
 					if (image != null) {
-						destinationRectangle = new RectangleF(0f, 0f, FinalWidth, FinalHeight);
+						destinationRectangle = new RectangleF(0f, 0f, (float)FinalWidth, (float)FinalHeight);
 						// Sprite and layer tints multiply, e.g. sprite red 0.5 under layer red 0.8
 						// draws at 0.4.
 						red = AbsoluteRed * Layer.Red;

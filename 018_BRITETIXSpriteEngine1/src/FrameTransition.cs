@@ -4,7 +4,6 @@ namespace BRITETIX.SpriteEngine1
    using System.Drawing.Imaging;
    using System.Runtime.InteropServices;
    using System.Drawing;
-   using BRITETIX.GraphicUtilities;
 
    // ===================================================================
    [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
@@ -106,8 +105,8 @@ namespace BRITETIX.SpriteEngine1
                   RectangleF Rectangle = new RectangleF(
                       0
                     , 0
-                    , Sprite.FinalWidth
-                    , Sprite.FinalHeight
+                    , (float)Sprite.FinalWidth
+                    , (float)Sprite.FinalHeight
                     );
                   // The sprite's absolute colour is multiplied by the layer colour, so the layer
                   // tints or fades every sprite it holds.

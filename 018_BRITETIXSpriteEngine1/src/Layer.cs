@@ -500,7 +500,7 @@ namespace BRITETIX.SpriteEngine1
 
             // The hit test uses the rectangle from 0,0 to FinalWidth and FinalHeight, so
             // transparent pixels inside it still count as hits.
-            RectangleF lSpriteSurface_Rectangle = new RectangleF(0.0f, 0.0f, ASprite.FinalWidth, ASprite.FinalHeight);
+            RectangleF lSpriteSurface_Rectangle = new RectangleF(0.0f, 0.0f, (float)ASprite.FinalWidth, (float)ASprite.FinalHeight);
 
             bool MouseScreenPointIsInSpriteRectangle = lSpriteSurface_Rectangle.Contains(PA[0]);
 

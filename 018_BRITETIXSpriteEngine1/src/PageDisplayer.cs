@@ -5,11 +5,8 @@ using System.Windows.Forms;
 using System.Xml;
 using System.IO;
 
-using BRITETIX.CommonClasses;
 using BRITETIX.GenericTypes;
 
-using BRITETIX.GraphicUtilities;
-using BRITETIX.FileUtilities;
 using BRITETIX.GenericTypes;
 
 namespace BRITETIX.SpriteEngine1
@@ -715,7 +712,7 @@ namespace BRITETIX.SpriteEngine1
     /// Frame images, sprites and the timer are disposed only when disposing is true. Nothing is
     /// freed on the finalizer path.
     /// </summary>
-    public override void Dispose (bool disposing)
+    protected override void Dispose (bool disposing)
       {
       if (disposing)
         {
@@ -1276,8 +1273,6 @@ namespace BRITETIX.SpriteEngine1
         }
       }
 
-    public delegate void PageDisplayerClickEventHandler (
-      PageDisplayer Sender, PageDisplayerClickEventArgs e);
     private PageDisplayerClickEventHandler fClickEventHandlers;
 
     public event PageDisplayerClickEventHandler ClickEvent
@@ -1399,8 +1394,6 @@ namespace BRITETIX.SpriteEngine1
       PreviousPageButton.Enabled = CurrentPageIsFirstPage ? !DisablePreviousPageButtonOnFirstPage : true;
       NextPageButton.Enabled = CurrentPageIsLastPage ? !DisableNextPageButtonOnLastPage : true;
       }
-
-    public delegate void PageSoundEventHandler (BRITETIX.SpriteEngine1.PageDisplayer Sender, PageSoundEventArgs e);
 
     private PageSoundEventHandler fPlaySoundEventHandlers;
     private PageSoundEventHandler fStopSoundEventHandlers;

@@ -1,8 +1,6 @@
-using BRITETIX.CommonClasses;
 
 using BRITETIX.GenericTypes;
 
-using BRITETIX.GraphicUtilities;
 
 namespace BRITETIX.SpriteEngine1
   {

@@ -1,4 +1,3 @@
-using BRITETIX.CommonClasses;
 
 using BRITETIX.GenericTypes;
 

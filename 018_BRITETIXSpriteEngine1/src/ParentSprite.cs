@@ -2,9 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 
-using BRITETIX.CommonClasses;
 using BRITETIX.GenericTypes;
-using BRITETIX.GraphicUtilities;
 
 namespace BRITETIX.SpriteEngine1
   {

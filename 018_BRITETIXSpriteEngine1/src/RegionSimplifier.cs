@@ -1,5 +1,4 @@
 using System.Drawing;
-using BRITETIX.Graphic;
 using System.Drawing.Drawing2D;
 
 namespace BRITETIX.SpriteEngine1
@@ -53,7 +52,7 @@ namespace BRITETIX.SpriteEngine1
             // starts with empty bounds until UpdateSpriteEngineBitmapSize is called.
             SetCellCount(3, 3);
         }
-        public override void Dispose(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             Region Temp = _region;
             _region = null;

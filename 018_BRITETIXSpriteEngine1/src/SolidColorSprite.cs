@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using BRITETIX.Graphic;
 
 namespace BRITETIX.SpriteEngine1
 {
@@ -16,7 +15,7 @@ namespace BRITETIX.SpriteEngine1
             // is kept between frames.
             using (SolidBrush Brush = new SolidBrush(Color))
             {
-                Graphics.FillRectangle(Brush, 0, 0, FinalWidth, FinalHeight);
+                Graphics.FillRectangle(Brush, 0, 0, (float)FinalWidth, (float)FinalHeight);
             }
         }
         public override ColorControlSpriteContainer.MetaClass GetMetaClass()

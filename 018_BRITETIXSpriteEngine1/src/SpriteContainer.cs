@@ -86,7 +86,8 @@ public abstract class SpriteContainer : DisposableObject
     }
   }
 
-  [IndexerName("Sprites")]
+  public SpriteContainer Sprites => this;
+
   public Sprite this[int index]
   {
     get

@@ -6,8 +6,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
 using BRITETIX.GenericTypes;
-using BRITETIX.StreamUtilities;
-using BRITETIX.GraphicUtilities;
 namespace BRITETIX.SpriteEngine1
 {
 //==========================================
@@ -223,7 +221,7 @@ bool          UseMetafile;
 
   // Images are built from an in-memory copy instead of from the file path. GDI+ images made from a
   // file keep that file open for as long as the image lives.
-  TransferStream = StreamUtilities.StreamUtilities.CreateMemoryStreamCopyOfFile( SourceFilename );
+  TransferStream = StreamUtilities.CreateMemoryStreamCopyOfFile( SourceFilename );
   if ( UseMetafile ) {
     fImage = new Metafile( TransferStream );
     }
@@ -486,8 +484,8 @@ MyAlpha = AbsoluteAlpha * Layer.Alpha ;
 MyRed =   AbsoluteRed   * Layer.Red ;
 MyGreen = AbsoluteGreen * Layer.Green ;
 MyBlue =  AbsoluteBlue  * Layer.Blue ;
-DrawTextColor     = GraphicUtilities.GraphicUtilities.ScaleColor( TextColor, MyAlpha, MyRed, MyGreen, MyBlue );
-DrawErasingColor  = GraphicUtilities.GraphicUtilities.ScaleColor( BackgroundColor, MyAlpha, MyRed, MyGreen, MyBlue );
+DrawTextColor     = GraphicUtilities.ScaleColor( TextColor, MyAlpha, MyRed, MyGreen, MyBlue );
+DrawErasingColor  = GraphicUtilities.ScaleColor( BackgroundColor, MyAlpha, MyRed, MyGreen, MyBlue );
 
 // An alpha of 0 after layer scaling means nothing visible, so the fill is skipped. The default
 // BackgroundColor has alpha 0, so no fill happens unless a background color is set.

@@ -1,5 +1,4 @@
 using System.Drawing;
-using BRITETIX.Time;
 
 namespace BRITETIX.SpriteEngine1
 {

@@ -169,13 +169,18 @@ namespace BRITETIX.SpriteEngine1 {
             return this.LayerList[index];
         }
         
+        public IList<Layer> Layers => this.LayerList.AsReadOnly();
+        
+        public IList<Timeline> Timelines => this.TimelineList.AsReadOnly();
+        
+        public IList<SpriteSpace> SpriteSpaces => this.SpriteSpaceList.AsReadOnly();
+        
         public int SpriteSpaceCount {
             get {
                 return this.SpriteSpaceList.Count;
             }
         }
         
-        [IndexerName("SpriteSpaces")]
         public SpriteSpace this[int index] {
             get {
                 return this.SpriteSpaceList[index];

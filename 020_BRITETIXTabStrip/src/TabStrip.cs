@@ -288,7 +288,7 @@ namespace BRITETIX.TabStrip
             ClearBitmaps();
             if (this.GraphicsFolder != "")
             {
-                for (TabState ts = TabState.Unselected; ts <= TabState.InTrashCan; ts++)
+                for (TabState ts = TabState.Unselected; ts <= TabState.Selected; ts++)
                 {
                     for (TabBitmap tb = TabBitmap.Left; tb <= TabBitmap.Right; tb++)
                     {
@@ -330,7 +330,7 @@ namespace BRITETIX.TabStrip
         {
             RequestRedraw();
             Bitmap bitmapToDispose;
-            for (TabState ts = TabState.Unselected; ts <= TabState.InTrashCan; ts++)
+            for (TabState ts = TabState.Unselected; ts <= TabState.Selected; ts++)
             {
                 for (TabBitmap tb = TabBitmap.Left; tb <= TabBitmap.Right; tb++)
                 {

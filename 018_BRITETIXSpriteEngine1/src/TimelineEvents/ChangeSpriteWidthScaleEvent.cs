@@ -2,7 +2,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 {
    using System;
    using System.Runtime.InteropServices;
-   using BRITETIX.GraphicUtilities;
 
    // ===================================================================
    [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]

@@ -4,7 +4,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents {
 	using System.Windows.Forms;
 	using System.Xml.Serialization;
 	using BRITETIX.SpriteEngine1;
-	using BRITETIX.GenericTypes1;
 
 	/// <summary>
 	/// Timeline event spanning StartTime to EndTime. Mute periods cut time off either end, and
@@ -302,7 +301,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents {
 	using System.Windows.Forms;
 	using System.Xml.Serialization;
 	using BRITETIX.SpriteEngine1;
-	using BRITETIX.GenericTypes1;
 	[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 	public class SpriteEvent : SpriteEngineEvent {
 	// Fields
@@ -349,7 +347,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents {
 	using System.Windows.Forms;
 	using System.Xml.Serialization;
 	using BRITETIX.SpriteEngine1;
-	using BRITETIX.GenericTypes1;
 	/// <summary>
 	/// Event whose OneTimeEvent is always true. Setting that property is ignored.
 	/// </summary>
@@ -381,4 +378,83 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents {
 			}
 			public OneTimeSpriteEvent() : base() { }
 	} // OneTimeSpriteEvent
+} // namespace BRITETIX.SpriteEngine1.TimelineEvents
+
+namespace BRITETIX.SpriteEngine1.TimelineEvents {
+	using System;
+	/// <summary>
+	/// Event that can take its starting state from the sprite when its unmuted part begins
+	/// (StartFromCurrent), instead of the start values it was given. It supports muting.
+	/// </summary>
+	[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
+	public class FromCurrentStateSpriteEvent : SpriteEvent {
+	// Fields
+		private Boolean fStartFromCurrent;
+		// Properties
+		public Boolean StartFromCurrent {
+			get  { return fStartFromCurrent; }
+			set { fStartFromCurrent = value; }
+		}
+	// Methods
+		protected override Boolean GetSupportsMuting() {
+			return true;
+		}
+		public override SpriteEngineEvent.MetaClass GetMetaClass() {
+			return FromCurrentStateSpriteEvent.MetaClass.instance;
+		}
+			[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
+			public new class MetaClass: SpriteEvent.MetaClass {
+				protected internal MetaClass():base(){}
+				public static new MetaClass Instance {
+					get {
+						return instance;
+					} }
+				internal static new readonly MetaClass instance=new MetaClass();
+				public override Type ActualType {
+					get {
+						return typeof(FromCurrentStateSpriteEvent);
+					}
+				} 
+				public override Object @new() {
+					return new FromCurrentStateSpriteEvent();
+				}
+			}
+			public FromCurrentStateSpriteEvent() : base() { }
+	} // FromCurrentStateSpriteEvent
+} // namespace BRITETIX.SpriteEngine1.TimelineEvents
+
+namespace BRITETIX.SpriteEngine1.TimelineEvents {
+	using System;
+	/// <summary>
+	/// Event whose Continuous is always true, so the timeline never ends it by itself. Setting
+	/// that property is ignored.
+	/// </summary>
+	[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
+	public class ContinuousSpriteEvent : SpriteEvent {
+	// Methods
+		protected override void SetContinuous(Boolean value) {}
+		public override SpriteEngineEvent.MetaClass GetMetaClass() {
+			return ContinuousSpriteEvent.MetaClass.instance;
+		}
+			[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
+			public new class MetaClass: SpriteEvent.MetaClass {
+				protected internal MetaClass():base(){}
+				public static new MetaClass Instance {
+					get {
+						return instance;
+					} }
+				internal static new readonly MetaClass instance=new MetaClass();
+				public override Type ActualType {
+					get {
+						return typeof(ContinuousSpriteEvent);
+					}
+				} 
+				public override Object @new() {
+					return new ContinuousSpriteEvent();
+				}
+			}
+			public ContinuousSpriteEvent() : base() {
+				fContinuous = true;
+			}
+	} // ContinuousSpriteEvent
 } // namespace BRITETIX.SpriteEngine1.TimelineEvents
