@@ -21,8 +21,23 @@ namespace BRITETIX
 		/// The Bitmap reads and writes this array directly, one packed ARGB int per pixel, so it
 		/// must stay pinned for as long as the Bitmap exists.
 		/// </summary>
-		private int[] PixelArray;
+		private int[] fPixelArray;
 		private GCHandle? Handle;
+		/// <summary>
+		/// Under Mono's GDI+ the Bitmap keeps its own copy of what a Graphics draws on it. While
+		/// the array is in use the Bitmap is held locked, which copies those pixels into the
+		/// array; the next use of Bitmap unlocks it, which copies the array's pixels back.
+		/// </summary>
+		private BitmapData LockedBitmapData;
+		private int[] PixelArray
+		{
+			get
+			{
+				if (LockedBitmapData == null)
+					LockedBitmapData = fBitmap.LockBits(new Rectangle(0, 0, Width, Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+				return fPixelArray;
+			}
+		}
 		private int PixelFormatSizeInBytes;
 		
 		/// <summary>
@@ -88,7 +103,7 @@ namespace BRITETIX
 			uint v = (uint)byte.MaxValue << 24;
 			PixelRecord = (uint)PixelArray[index];
 			PixelRecord = PixelRecord & ~v;
-			PixelRecord = PixelRecord | Convert.ToUInt32(value << 24);
+			PixelRecord = PixelRecord | ((uint)value << 24);
 			PixelArray[index] = (int)PixelRecord;
 		}
 
@@ -219,13 +234,13 @@ namespace BRITETIX
 			PixelFormatSizeInBytes = Image.GetPixelFormatSize(PixelFormat.Format32bppArgb) / 8;
 			Debug.Assert(PixelFormatSizeInBytes == 4, "(PixelFormatSizeInBytes = 4)");
 			fStride = Width * PixelFormatSizeInBytes;
-			PixelArray = new int[Stride * Height];
+			fPixelArray = new int[Stride * Height];
 			// Pin the array before taking its address, so the garbage collector cannot move the
 			// memory the Bitmap points at. Dispose frees this handle.
-			Handle = GCHandle.Alloc(PixelArray, GCHandleType.Pinned);
+			Handle = GCHandle.Alloc(fPixelArray, GCHandleType.Pinned);
 
 			//...create bitmap...	
-			IntPtr imgPtr = Marshal.UnsafeAddrOfPinnedArrayElement(PixelArray, 0);
+			IntPtr imgPtr = Marshal.UnsafeAddrOfPinnedArrayElement(fPixelArray, 0);
 			// The Bitmap wraps the pinned array without copying it, so writes through the indexers
 			// show up in the Bitmap and drawing on the Bitmap changes the array.
 			fBitmap = new Bitmap(Width, Height, Stride, PixelFormat.Format32bppArgb, imgPtr);
@@ -314,7 +329,7 @@ namespace BRITETIX
 			    if (Handle != null)
 				{
 					GCHandle h = Handle.Value;
-					Bitmap b = fBitmap;
+					Bitmap b = Bitmap;
 					
 					Handle = null;
 					fBitmap = null;
@@ -372,6 +387,11 @@ namespace BRITETIX
 		{
 			get
 			{
+				if (LockedBitmapData != null)
+				{
+					fBitmap.UnlockBits(LockedBitmapData);
+					LockedBitmapData = null;
+				}
 				return fBitmap;
 			}
 		}

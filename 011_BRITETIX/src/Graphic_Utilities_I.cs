@@ -34,6 +34,15 @@ namespace BRITETIX
         {
             ImageAttributes Attributes;
 
+            // Mono's GDI+ ignores the world transform when it draws an image to a parallelogram,
+            // so the corners are mapped through the transform here and drawn untransformed.
+            PointF[] DeviceParallelogram = (PointF[])DestParallelogram.Clone();
+            using (System.Drawing.Drawing2D.Matrix WorldTransform = DestGraphics.Transform)
+                WorldTransform.TransformPoints(DeviceParallelogram);
+            System.Drawing.Drawing2D.GraphicsState State = DestGraphics.Save();
+            DestGraphics.ResetTransform();
+            DestParallelogram = DeviceParallelogram;
+
             bool DrawNormal = (A == 1 && R == 1 && G == 1 && B == 1);
             DrawNormal = false; //bug - with normal = true (and setcolormatrix), scaling to RectangleF does not work...
             if (DrawNormal) { DestGraphics.DrawImage(SourceImage, DestParallelogram, SourceRectangle, GraphicsUnit.Pixel); }
@@ -57,6 +66,7 @@ namespace BRITETIX
                 finally
                 {
                     Attributes.Dispose();
+                    DestGraphics.Restore(State);
                 }
             }
 
