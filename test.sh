@@ -4,6 +4,6 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build tests/Tests.csproj -nologo -v quiet
-export HOME=$(mktemp -d) XDG_CONFIG_HOME=
+export XDG_CONFIG_HOME=$(mktemp -d)
 cd tests/bin/Debug/net48
 xvfb-run -a -s "-screen 0 1024x768x24" mono xunit.console.exe Tests.dll -appdomains denied -nologo "$@"
