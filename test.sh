@@ -6,4 +6,4 @@ cd "$(dirname "$0")"
 dotnet build tests/Tests.csproj -nologo -v quiet
 export XDG_CONFIG_HOME=$(mktemp -d)
 cd tests/bin/Debug/net48
-xvfb-run -a -s "-screen 0 1024x768x24" mono xunit.console.exe Tests.dll -appdomains denied -nologo "$@"
+xvfb-run -a -s "-screen 0 1024x768x24" mono --debug xunit.console.exe Tests.dll -appdomains denied -nologo "$@"

@@ -659,7 +659,15 @@ public abstract class Sprite : ColorControlSpriteContainer
 		// Instead of using a graphics SetClip call, which I don't trust when there is already
 		// clipping in place, we'll use a Region object.
 
-		Region OldClip = Graphics.Clip;
+		// The clip is read, and set below, in device coordinates: the ones that the regions below
+		// are transformed into.
+		Region OldClip;
+		using (Matrix WorldTransform = Graphics.Transform)
+		{
+			Graphics.ResetTransform();
+			OldClip = Graphics.Clip;
+			Graphics.Transform = WorldTransform;
+		}
 
 		try
 		{
@@ -713,6 +721,7 @@ public abstract class Sprite : ColorControlSpriteContainer
 				// The narrowed clip is installed and kept as the visible area that each child is
 				// tested against. Children are drawn from index 0 upward, so higher ZOrder paints
 				// on top.
+				Graphics.ResetTransform();
 				Graphics.Clip = OldClip;
 				ExposedLimitingRegion = OldClip;
 

@@ -1,0 +1,114 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Windows.Forms;
+using BRITETIX.SpriteEngine1;
+
+// A window with a sprite engine on it, the way a program joins them: a 400x300 engine showing
+// an 800x600 sprite space through layer 0, with a running timeline.
+class EngineHost : IDisposable
+{
+    public class Engine : SpriteEngine
+    {
+        public void Mouse(string what, int x, int y)
+        {
+            var e = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+            if (what == "down") OnMouseDown(e);
+            else if (what == "up") OnMouseUp(e);
+            else OnMouseMove(e);
+        }
+    }
+
+    public readonly Form Form = new Form();
+    public readonly Engine SpriteEngine = new Engine();
+    public readonly SpriteSpace Space;
+    public readonly Timeline Timeline;
+
+    public EngineHost()
+    {
+        Form.ClientSize = new Size(400, 300);
+        SpriteEngine.Parent = Form;
+        SpriteEngine.Bounds = new Rectangle(0, 0, 400, 300);
+        SpriteEngine.ManualRedraw = true;
+        SpriteEngine.AddTimeline(false);
+        Timeline = SpriteEngine.Timelines[0];
+        Space = SpriteEngine.SpriteSpaces[0];
+        SpriteEngine.Layers[0].SetSpriteSpaceArea(new RectangleF(0, 0, 800, 600));
+        SpriteEngine.Layers[0].SetDisplayArea(new RectangleF(0, 0, 400, 300));
+        Form.Show();
+        Application.DoEvents();
+    }
+
+    // The colour the engine shows at a point of the 800x600 sprite space, after a redraw.
+    public Color At(int x, int y)
+    {
+        Application.DoEvents();
+        SpriteEngine.Redraw();
+        return SpriteEngine.Bitmap.GetPixel(x / 2, y / 2);
+    }
+
+    public static SolidColorSprite Solid(SpriteContainer parent, Color color, double x, double y, double width, double height)
+    {
+        var sprite = new SolidColorSprite();
+        parent.Add(sprite);
+        sprite.Color = color;
+        sprite.X = x;
+        sprite.Y = y;
+        sprite.Width = width;
+        sprite.Height = height;
+        return sprite;
+    }
+
+    // A standard sprite showing a plain frame of one colour, so that its colour controls apply.
+    public static StandardSprite Plain(SpriteContainer parent, Color color, double x, double y, double width, double height)
+    {
+        var bitmap = new Bitmap(64, 64);
+        using (Graphics g = Graphics.FromImage(bitmap))
+            g.Clear(color);
+        var frame = new SpriteFrame();
+        frame.SetImage(bitmap, false);
+        var sprite = new StandardSprite();
+        parent.Add(sprite);
+        sprite.Frame1 = frame;
+        sprite.X = x;
+        sprite.Y = y;
+        sprite.Width = width;
+        sprite.Height = height;
+        return sprite;
+    }
+
+    // A PNG strip of plain frames, one colour each, in a fresh folder.
+    public static string Strip(string folder, string name, int frameWidth, int height, params Color[] colors)
+    {
+        Directory.CreateDirectory(folder);
+        using (var bitmap = new Bitmap(frameWidth * colors.Length, height))
+        {
+            using (Graphics g = Graphics.FromImage(bitmap))
+                for (int i = 0; i < colors.Length; i++)
+                    using (var brush = new SolidBrush(colors[i]))
+                        g.FillRectangle(brush, i * frameWidth, 0, frameWidth, height);
+            string file = Path.Combine(folder, name + ".png");
+            bitmap.Save(file, ImageFormat.Png);
+            return file;
+        }
+    }
+
+    public static string NewFolder()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        Directory.CreateDirectory(folder);
+        return folder;
+    }
+
+    public static void Same(Color expected, Color actual)
+    {
+        if (Math.Abs(expected.R - actual.R) > 3 || Math.Abs(expected.G - actual.G) > 3 || Math.Abs(expected.B - actual.B) > 3)
+            throw new Xunit.Sdk.XunitException("expected " + expected + ", got " + actual);
+    }
+
+    public void Dispose()
+    {
+        Form.Dispose();
+    }
+}
