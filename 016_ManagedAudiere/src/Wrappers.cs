@@ -47,6 +47,11 @@ public partial class SoundEffect
 		m_SoundEffect = effect;
 	}
 
+	unsafe internal global::audiere.SoundEffect* Native
+	{
+		get { return m_SoundEffect; }
+	}
+
 	unsafe public void Play()
 	{
 		m_SoundEffect->play();
