@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using BRITETIX.SpriteEngine1;
 
@@ -9,19 +11,27 @@ using BRITETIX.SpriteEngine1;
 // an 800x600 sprite space through layer 0, with a running timeline.
 class EngineHost : IDisposable
 {
-    public class Engine : SpriteEngine
+    // Mouse input at a pixel of the engine, as the window system delivers it.
+    public static void Mouse(SpriteEngine engine, string what, int x, int y)
     {
-        public void Mouse(string what, int x, int y)
+        var e = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+        typeof(Control).GetMethod(what == "down" ? "OnMouseDown" : what == "up" ? "OnMouseUp" : "OnMouseMove",
+            BindingFlags.NonPublic | BindingFlags.Instance).Invoke(engine, new object[] { e });
+    }
+
+    // Runs the message loop, with its idle time, for about the given time.
+    public static void Pump(int milliseconds)
+    {
+        for (int waited = 0; waited <= milliseconds; waited += 10)
         {
-            var e = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
-            if (what == "down") OnMouseDown(e);
-            else if (what == "up") OnMouseUp(e);
-            else OnMouseMove(e);
+            Application.DoEvents();
+            Application.RaiseIdle(EventArgs.Empty);
+            Thread.Sleep(10);
         }
     }
 
     public readonly Form Form = new Form();
-    public readonly Engine SpriteEngine = new Engine();
+    public readonly SpriteEngine SpriteEngine = new SpriteEngine();
     public readonly SpriteSpace Space;
     public readonly Timeline Timeline;
 

@@ -25,20 +25,13 @@ public class JigsawTests
 
         public void Pump(int milliseconds)
         {
-            for (int waited = 0; waited <= milliseconds; waited += 10)
-            {
-                Application.DoEvents();
-                Application.RaiseIdle(EventArgs.Empty);
-                Thread.Sleep(10);
-            }
+            EngineHost.Pump(milliseconds);
         }
 
         public void Mouse(string what, double x, double y)
         {
             SpriteEngine engine = Form.SpriteEngine;
-            var e = new MouseEventArgs(MouseButtons.Left, 1, (int)(x * engine.Width / 1024), (int)(y * engine.Height / 768), 0);
-            typeof(Control).GetMethod(what == "down" ? "OnMouseDown" : what == "up" ? "OnMouseUp" : "OnMouseMove",
-                BindingFlags.NonPublic | BindingFlags.Instance).Invoke(engine, new object[] { e });
+            EngineHost.Mouse(engine, what, (int)(x * engine.Width / 1024), (int)(y * engine.Height / 768));
             Pump(0);
         }
 

@@ -149,18 +149,18 @@ public class SpriteEngineTests
             button.ClickEvent += (sender, e) => clicks++;
 
             Same(Color.Red, host.At(220, 120));
-            host.SpriteEngine.Mouse("move", 110, 60);
+            Mouse(host.SpriteEngine, "move", 110, 60);
             Same(Color.Lime, host.At(220, 120));
-            host.SpriteEngine.Mouse("down", 110, 60);
+            Mouse(host.SpriteEngine, "down", 110, 60);
             Same(Color.Blue, host.At(220, 120));
-            host.SpriteEngine.Mouse("up", 110, 60);
+            Mouse(host.SpriteEngine, "up", 110, 60);
             Assert.Equal(1, clicks);
             Same(Color.Lime, host.At(220, 120));
 
             button.Enabled = false;
             Same(Color.Gray, host.At(220, 120));
-            host.SpriteEngine.Mouse("down", 110, 60);
-            host.SpriteEngine.Mouse("up", 110, 60);
+            Mouse(host.SpriteEngine, "down", 110, 60);
+            Mouse(host.SpriteEngine, "up", 110, 60);
             Assert.Equal(1, clicks);
         }
     }
@@ -184,15 +184,15 @@ public class SpriteEngineTests
             var downs = new List<Sprite>();
             host.SpriteEngine.SpriteClickEvent += (sender, e) => clicked.Add(e.Sprite);
             host.SpriteEngine.SpriteMouseDownEvent += (sender, e) => downs.Add(e.Sprite);
-            host.SpriteEngine.Mouse("down", 75, 75);
-            host.SpriteEngine.Mouse("up", 75, 75);
+            Mouse(host.SpriteEngine, "down", 75, 75);
+            Mouse(host.SpriteEngine, "up", 75, 75);
             Assert.Equal(new Sprite[] { cover }, clicked);
 
             top.MouseInteractionsEnabled = false;
-            host.SpriteEngine.Mouse("down", 75, 75);
-            host.SpriteEngine.Mouse("up", 75, 75);
-            host.SpriteEngine.Mouse("down", 25, 25);
-            host.SpriteEngine.Mouse("up", 25, 25);
+            Mouse(host.SpriteEngine, "down", 75, 75);
+            Mouse(host.SpriteEngine, "up", 75, 75);
+            Mouse(host.SpriteEngine, "down", 25, 25);
+            Mouse(host.SpriteEngine, "up", 25, 25);
             Assert.Equal(new Sprite[] { cover, over, under }, clicked);
             Assert.Equal(new Sprite[] { cover, over, under }, downs);
         }
