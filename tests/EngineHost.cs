@@ -11,12 +11,12 @@ using BRITETIX.SpriteEngine1;
 // an 800x600 sprite space through layer 0, with a running timeline.
 class EngineHost : IDisposable
 {
-    // Mouse input at a pixel of the engine, as the window system delivers it.
-    public static void Mouse(SpriteEngine engine, string what, int x, int y)
+    // Mouse input at a pixel of a control, as the window system delivers it.
+    public static void Mouse(Control control, string what, int x, int y)
     {
         var e = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
         typeof(Control).GetMethod(what == "down" ? "OnMouseDown" : what == "up" ? "OnMouseUp" : "OnMouseMove",
-            BindingFlags.NonPublic | BindingFlags.Instance).Invoke(engine, new object[] { e });
+            BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
     }
 
     // Runs the message loop, with its idle time, for about the given time.

@@ -45,6 +45,8 @@ namespace BRITETIX.TabStrip
 					this[selectedIndex].ForceImmediateMoveCompletion();
 					TabStrip.DraggingTab = false;
 					selectedIndex = value;
+					TabStrip.TabWidthsAreCorrect = false;
+					TabStrip.UpdateStatesOfAllTabs();
 					TabStrip.RequestRedraw();
 				}
 			}
