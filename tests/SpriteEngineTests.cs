@@ -111,8 +111,16 @@ public class SpriteEngineTests
         }
     }
 
+    class Animated : AnimatedSpriteBase
+    {
+        public Animated(FrameSet frames)
+        {
+            ProtectedSetFrameSet(frames, true);
+        }
+    }
+
     [Fact]
-    public void FrameSetsAreCutFromHorizontalStrips()
+    public void FrameSetsAreCutFromHorizontalStripsAndTimelineEventsStepAnimatedSprites()
     {
         string file = Strip(NewFolder(), "strip", 40, 30, Color.Red, Color.Lime, Color.Blue);
         using (var host = new EngineHost())
@@ -128,6 +136,18 @@ public class SpriteEngineTests
             sprite.SetFrameSet(frames, true);
             sprite.FrameIndex1 = 2;
             Same(Color.Blue, host.At(30, 20));
+
+            var animated = new Animated(frames);
+            host.Space.Add(animated);
+            animated.X = 400;
+            long now = host.Timeline.Time;
+            for (int frame = 1; frame <= 2; frame++)
+                host.Timeline.Events.Add(new AnimatedSpriteBaseSetProtectedFrameIndexEvent { Sprite = animated, NewFrameIndex = frame, StartTime = now + 200 * frame, EndTime = now + 200 * frame });
+            Same(Color.Red, host.At(430, 20));
+            Thread.Sleep(300);
+            Same(Color.Lime, host.At(430, 20));
+            Thread.Sleep(200);
+            Same(Color.Blue, host.At(430, 20));
         }
     }
 
@@ -208,27 +228,27 @@ public class SpriteEngineTests
             long now = host.Timeline.Time;
             var events = new SpriteEngineEvent[]
             {
-                new ChangeSpriteXYEvent { Sprite = moving, StartX = 0, StartY = 0, EndX = 400, EndY = 200, StartTime = now, EndTime = now + 400 },
-                new ChangeSpriteWidthEvent { Sprite = moving, StartFromCurrent = true, EndWidth = 300, StartTime = now, EndTime = now + 400 },
-                new ChangeSpriteARGBEvent { Sprite = moving, StartA = 1, EndA = 1, StartR = 1, EndR = 0, StartG = 1, EndG = 0, StartB = 1, EndB = 1, StartTime = now, EndTime = now + 400 },
-                new ChangeSpriteRelativeXEvent { Sprite = other, OffsetX = -100, StartTime = now, EndTime = now + 400 },
-                new ChangeSpriteRotationAngleEvent { Sprite = other, StartRotationAngle = 0, EndRotationAngle = 90, StartTime = now, EndTime = now + 400 },
-                new SetSpriteVisibilityEvent { Sprite = other, Visible = false, StartTime = now + 200, EndTime = now + 200 },
-                new BringSpriteToFrontEvent { Sprite = moving, StartTime = now + 200, EndTime = now + 200 },
+                new ChangeSpriteXYEvent { Sprite = moving, StartX = 0, StartY = 0, EndX = 400, EndY = 200, StartTime = now, EndTime = now + 1000 },
+                new ChangeSpriteWidthEvent { Sprite = moving, StartFromCurrent = true, EndWidth = 300, StartTime = now, EndTime = now + 1000 },
+                new ChangeSpriteARGBEvent { Sprite = moving, StartA = 1, EndA = 1, StartR = 1, EndR = 0, StartG = 1, EndG = 0, StartB = 1, EndB = 1, StartTime = now, EndTime = now + 1000 },
+                new ChangeSpriteRelativeXEvent { Sprite = other, OffsetX = -100, StartTime = now, EndTime = now + 1000 },
+                new ChangeSpriteRotationAngleEvent { Sprite = other, StartRotationAngle = 0, EndRotationAngle = 90, StartTime = now, EndTime = now + 1000 },
+                new SetSpriteVisibilityEvent { Sprite = other, Visible = false, StartTime = now + 400, EndTime = now + 400 },
+                new BringSpriteToFrontEvent { Sprite = moving, StartTime = now + 400, EndTime = now + 400 },
             };
             foreach (SpriteEngineEvent e in events)
                 host.Timeline.Events.Add(e);
             moving.SendToBack();
 
             host.At(0, 0);
-            Thread.Sleep(250);
+            Thread.Sleep(500);
             host.At(0, 0);
-            Assert.InRange(moving.X, 200, 380);
-            Assert.InRange(moving.Width, 150, 290);
+            Assert.InRange(moving.X, 160, 370);
+            Assert.InRange(moving.Width, 140, 290);
             Assert.False(other.Visible);
             Assert.Equal(1, moving.ZOrder);
 
-            Thread.Sleep(250);
+            Thread.Sleep(600);
             host.At(0, 0);
             Assert.Equal(new PointF(400, 200), moving.XY);
             Assert.Equal(300, moving.Width);

@@ -87,7 +87,11 @@ namespace BRITETIX.SpriteEngine1 {
 			get {
 				return fProtectedFrameIndex;
 			} 
-			set {}
+			// The sprite shows the frame of its frame set at this index.
+			set {
+				fProtectedFrameIndex = value;
+				ProtectedFrameIndex1 = value;
+			}
 		}
 			/// <summary>
 			/// Overrides every factory overload, so instances created through the metaclass are
