@@ -58,16 +58,30 @@ class EngineHost : IDisposable
         return SpriteEngine.Bitmap.GetPixel(x / 2, y / 2);
     }
 
-    public static SolidColorSprite Solid(SpriteContainer parent, Color color, double x, double y, double width, double height)
+    // A new layer above the others, showing a new sprite space's area in the display area.
+    public Layer AddLayer(RectangleF spriteSpaceArea, RectangleF displayArea)
     {
-        var sprite = new SolidColorSprite();
+        int space = SpriteEngine.AddSpriteSpace();
+        Layer layer = SpriteEngine.Layers[SpriteEngine.AddLayer()];
+        layer.SpriteSpace = SpriteEngine.SpriteSpaces[space];
+        layer.SetSpriteSpaceArea(spriteSpaceArea);
+        layer.SetDisplayArea(displayArea);
+        return layer;
+    }
+
+    static T Place<T>(T sprite, SpriteContainer parent, double x, double y, double width, double height) where T : Sprite
+    {
         parent.Add(sprite);
-        sprite.Color = color;
         sprite.X = x;
         sprite.Y = y;
         sprite.Width = width;
         sprite.Height = height;
         return sprite;
+    }
+
+    public static SolidColorSprite Solid(SpriteContainer parent, Color color, double x, double y, double width, double height)
+    {
+        return Place(new SolidColorSprite { Color = color }, parent, x, y, width, height);
     }
 
     // A standard sprite showing a plain frame of one colour, so that its colour controls apply.
@@ -78,14 +92,7 @@ class EngineHost : IDisposable
             g.Clear(color);
         var frame = new SpriteFrame();
         frame.SetImage(bitmap, false);
-        var sprite = new StandardSprite();
-        parent.Add(sprite);
-        sprite.Frame1 = frame;
-        sprite.X = x;
-        sprite.Y = y;
-        sprite.Width = width;
-        sprite.Height = height;
-        return sprite;
+        return Place(new StandardSprite { Frame1 = frame }, parent, x, y, width, height);
     }
 
     // A PNG strip of plain frames, one colour each, in a fresh folder.

@@ -21,11 +21,7 @@ public class SpriteEngineTests
         {
             Solid(host.Space, Black, 0, 0, 800, 600);
             SolidColorSprite red = Solid(host.Space, Color.Red, 100, 100, 200, 100);
-            int space = host.SpriteEngine.AddSpriteSpace();
-            Layer second = host.SpriteEngine.Layers[host.SpriteEngine.AddLayer()];
-            second.SpriteSpace = host.SpriteEngine.SpriteSpaces[space];
-            second.SetSpriteSpaceArea(new RectangleF(0, 0, 400, 300));
-            second.SetDisplayArea(new RectangleF(200, 0, 200, 150));
+            Layer second = host.AddLayer(new RectangleF(0, 0, 400, 300), new RectangleF(200, 0, 200, 150));
             Solid(second.SpriteSpace, Color.Blue, 0, 0, 400, 300);
 
             Same(Color.Red, host.At(150, 150));
@@ -192,11 +188,7 @@ public class SpriteEngineTests
         {
             SolidColorSprite under = Solid(host.Space, Color.Red, 0, 0, 400, 400);
             SolidColorSprite over = Solid(host.Space, Color.Blue, 100, 100, 100, 100);
-            int space = host.SpriteEngine.AddSpriteSpace();
-            Layer top = host.SpriteEngine.Layers[host.SpriteEngine.AddLayer()];
-            top.SpriteSpace = host.SpriteEngine.SpriteSpaces[space];
-            top.SetSpriteSpaceArea(new RectangleF(0, 0, 800, 600));
-            top.SetDisplayArea(new RectangleF(0, 0, 400, 300));
+            Layer top = host.AddLayer(new RectangleF(0, 0, 800, 600), new RectangleF(0, 0, 400, 300));
             SolidColorSprite cover = Solid(top.SpriteSpace, Color.Green, 0, 0, 800, 600);
             host.At(0, 0);
 
