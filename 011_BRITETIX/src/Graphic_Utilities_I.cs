@@ -43,31 +43,37 @@ namespace BRITETIX
             DestGraphics.ResetTransform();
             DestParallelogram = DeviceParallelogram;
 
-            bool DrawNormal = (A == 1 && R == 1 && G == 1 && B == 1);
-            DrawNormal = false; //bug - with normal = true (and setcolormatrix), scaling to RectangleF does not work...
-            if (DrawNormal) { DestGraphics.DrawImage(SourceImage, DestParallelogram, SourceRectangle, GraphicsUnit.Pixel); }
-            else
+            try
             {
-                // A new ColorMatrix starts as the identity. The diagonal scales each channel, so A
-                // = 0.5 halves opacity and 1 leaves a channel unchanged.
-                ColorMatrix cm = new ColorMatrix();
-                cm[0, 0] = R;
-                cm[1, 1] = G;
-                cm[2, 2] = B;
-                cm[3, 3] = A;
-
-                Attributes = new ImageAttributes();
-                try
+                bool DrawNormal = (A == 1 && R == 1 && G == 1 && B == 1);
+                DrawNormal = false; //bug - with normal = true (and setcolormatrix), scaling to RectangleF does not work...
+                if (DrawNormal) { DestGraphics.DrawImage(SourceImage, DestParallelogram, SourceRectangle, GraphicsUnit.Pixel); }
+                else
                 {
-                    Attributes.SetColorMatrix(cm, ColorMatrixFlag.Default, ColorAdjustType.Default);
-                    DestGraphics.DrawImage(SourceImage, DestParallelogram, SourceRectangle, GraphicsUnit.Pixel, Attributes);
+                    // A new ColorMatrix starts as the identity. The diagonal scales each channel, so A
+                    // = 0.5 halves opacity and 1 leaves a channel unchanged.
+                    ColorMatrix cm = new ColorMatrix();
+                    cm[0, 0] = R;
+                    cm[1, 1] = G;
+                    cm[2, 2] = B;
+                    cm[3, 3] = A;
 
+                    Attributes = new ImageAttributes();
+                    try
+                    {
+                        Attributes.SetColorMatrix(cm, ColorMatrixFlag.Default, ColorAdjustType.Default);
+                        DestGraphics.DrawImage(SourceImage, DestParallelogram, SourceRectangle, GraphicsUnit.Pixel, Attributes);
+
+                    }
+                    finally
+                    {
+                        Attributes.Dispose();
+                    }
                 }
-                finally
-                {
-                    Attributes.Dispose();
-                    DestGraphics.Restore(State);
-                }
+            }
+            finally
+            {
+                DestGraphics.Restore(State);
             }
 
         }
