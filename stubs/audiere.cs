@@ -15,10 +15,7 @@ namespace audiere
 		SF_S16 = 1,
 	}
 
-	public struct AudioDevice
-	{
-		public int Null;
-	}
+	public struct AudioDevice { private int Unused; }
 
 	public struct SoundEffect
 	{
@@ -75,9 +72,7 @@ internal static unsafe class Module1
 	{
 		if (name != "autodetect" && name != "null" && name != "")
 			return null;
-		audiere.AudioDevice* device = (audiere.AudioDevice*)Marshal.AllocHGlobal(sizeof(audiere.AudioDevice));
-		device->Null = name == "null" ? 1 : 0;
-		return device;
+		return (audiere.AudioDevice*)Marshal.AllocHGlobal(sizeof(audiere.AudioDevice));
 	}
 
 	/// <summary>

@@ -8,27 +8,35 @@ using Xunit;
 // 004's CSV reader and writer, and 015's Loc over the languages.csv beside the program.
 public class CsvAndLocTests
 {
-    [Fact]
-    public void CsvValuesAreReadByRowAndColumnWithQuotesTrimmingAndLineEnds()
+    static CsvReader Reader(string text)
     {
-        var reader = new CsvReader(new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(" a ,\"b, \"\"c\"\"\" x,\r\n\r\n\n d\re\r\n"))));
-        reader.TrimUnquotedLeadingSpaces = true;
+        return new CsvReader(new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(text))));
+    }
+
+    // Each value as "row,column" with q where it was quoted and u where its quote was left open.
+    static List<string> Values(CsvReader reader)
+    {
         var values = new List<string>();
         CsvValue value;
         while ((value = reader.ReadNextValue()) != null)
-            values.Add(value.RowIndex + "," + value.ColumnIndex + (value.WasQuoted ? "q" : "") + ":" + value.Text);
-        Assert.Equal(new[] { "0,0:a", "0,1q:b, \"c\"", "0,2:", "1,0:d", "2,0:e" }, values);
+            values.Add(value.RowIndex + "," + value.ColumnIndex + (value.WasQuoted ? "q" : "") + (value.QuotesLeftUnterminated ? "u" : "") + ":" + value.Text);
+        return values;
+    }
+
+    [Fact]
+    public void CsvValuesAreReadByRowAndColumnWithQuotesTrimmingAndLineEnds()
+    {
+        CsvReader reader = Reader(" a ,\"b, \"\"c\"\"\" x,\r\n\r\n\n d\re\r\n");
+        reader.TrimUnquotedLeadingSpaces = true;
+        Assert.Equal(new[] { "0,0:a", "0,1q:b, \"c\"", "0,2:", "1,0:d", "2,0:e" }, Values(reader));
         Assert.Equal(3, reader.RowCount);
         Assert.Equal(3, reader.ColumnCount);
 
-        reader = new CsvReader(new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes("1;'x\ny';z\n\n2;\"3\"\n'open"))));
+        reader = Reader("1;'x\ny';z\n\n2;\"3\"\n'open");
         reader.Comma = ';';
         reader.Quote = '\'';
         reader.IgnoreBlankLines = false;
-        values.Clear();
-        while ((value = reader.ReadNextValue()) != null)
-            values.Add(value.RowIndex + "," + value.ColumnIndex + (value.WasQuoted ? "q" : "") + (value.QuotesLeftUnterminated ? "u" : "") + ":" + value.Text);
-        Assert.Equal(new[] { "0,0:1", "0,1q:x\r\ny", "0,2:z", "1,0:", "2,0:2", "2,1:\"3\"", "3,0qu:open" }, values);
+        Assert.Equal(new[] { "0,0:1", "0,1q:x\r\ny", "0,2:z", "1,0:", "2,0:2", "2,1:\"3\"", "3,0qu:open" }, Values(reader));
     }
 
     [Fact]
@@ -49,13 +57,9 @@ public class CsvAndLocTests
         string written = Encoding.UTF8.GetString(output.ToArray());
         Assert.Equal("\"a\",\"b\"\"c\"\r\nplain,\"with,comma\",\" spaced\",\"two\nlines\",\"say \"\"hi\"\"\",\r\n", written);
 
-        var reader = new CsvReader(new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(written))));
+        CsvReader reader = Reader(written);
         reader.AdjustToCRLFInMultilineValues = false;
-        var values = new List<string>();
-        CsvValue read;
-        while ((read = reader.ReadNextValue()) != null)
-            values.Add(read.Text);
-        Assert.Equal(new[] { "a", "b\"c", "plain", "with,comma", " spaced", "two\nlines", "say \"hi\"", "" }, values);
+        Assert.Equal(new[] { "0,0q:a", "0,1q:b\"c", "1,0:plain", "1,1q:with,comma", "1,2q: spaced", "1,3q:two\nlines", "1,4q:say \"hi\"", "1,5:" }, Values(reader));
     }
 
     [Fact]

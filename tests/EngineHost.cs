@@ -69,7 +69,7 @@ class EngineHost : IDisposable
         return layer;
     }
 
-    static T Place<T>(T sprite, SpriteContainer parent, double x, double y, double width, double height) where T : Sprite
+    public static T Place<T>(T sprite, SpriteContainer parent, double x, double y, double width, double height) where T : Sprite
     {
         parent.Add(sprite);
         sprite.X = x;

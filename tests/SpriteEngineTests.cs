@@ -71,12 +71,7 @@ public class SpriteEngineTests
             Same(Color.Lime, host.At(450, 40));
             Same(Black, host.At(100, 40));
 
-            var parent = new ParentSprite();
-            host.Space.Add(parent);
-            parent.X = 400;
-            parent.Y = 300;
-            parent.Width = 200;
-            parent.Height = 200;
+            ParentSprite parent = Place(new ParentSprite(), host.Space, 400, 300, 200, 200);
             StandardSprite child = Plain(parent, Color.White, 20, 20, 100, 40);
             Same(Color.White, host.At(470, 340));
             child.SetARGB(1, 0.5f, 1, 1);
@@ -87,12 +82,7 @@ public class SpriteEngineTests
             Same(Black, host.At(500, 330));
             Same(Color.FromArgb(127, 255, 255), host.At(400, 370));
 
-            var text = new TextSprite();
-            host.Space.Add(text);
-            text.X = 0;
-            text.Y = 400;
-            text.Width = 300;
-            text.Height = 100;
+            TextSprite text = Place(new TextSprite(), host.Space, 0, 400, 300, 100);
             text.Text = "Jigsaw";
             text.TextColor = Color.White;
             text.BackgroundColor = Color.Green;
