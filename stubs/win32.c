@@ -4,6 +4,7 @@
  * library by the dllmap entries in BRITETIX.dll.config. Strings arrive as UTF-8 (Mono's
  * marshalling of CharSet.Auto). */
 #include <pthread.h>
+#include <errno.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -17,10 +18,12 @@
 #define E_INVALIDARG 0x80070057u
 #define CSIDL_APPDATA 0x001a
 
-static __thread uint32_t last_error;
+/* The thread's last error is errno: Mono keeps errno after an import marked SetLastError=true,
+ * and Marshal.GetLastWin32Error returns it. */
+#define last_error errno
 
 /* kernel32 */
-uint32_t GetLastError(void) { return last_error; }
+uint32_t GetLastError(void) { return (uint32_t)last_error; }
 
 uint32_t GetTickCount(void)
 {

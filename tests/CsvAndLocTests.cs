@@ -85,9 +85,16 @@ public class CsvAndLocTests
             Loc.LoadLanguageData();
             Assert.Equal(0, Loc.LanguageCount);
             Assert.Equal("", Loc.Id[0]);
+
+            // A header row shorter than a later row.
+            File.WriteAllText(file, "Id,English\n0,Hi,Salut\n");
+            Loc.LoadLanguageData();
+            Assert.Equal(new[] { "English", "" }, Loc.GetLanguages());
+            Assert.Equal("Salut", Loc.Id[0]);
         }
         finally
         {
+            File.Delete(file);
             File.Move(file + ".away", file);
             Loc.LoadLanguageData();
         }

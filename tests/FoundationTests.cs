@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Xml;
 using BRITETIX;
 using BRITETIX.GenericTypes;
@@ -28,6 +30,14 @@ public class FoundationTests
         Assert.Equal(2, list.IndexOf(3));
         Assert.Equal(2, list.RemoveAllOccurrences(1));
         Assert.Equal(new[] { 3, 4, 5 }, list);
+
+        // By reference, searching only the items equal to one that is not in the list.
+        Assert.Equal(-1, list.IndexOfObjectReference(2, false));
+        Assert.Equal(-1, list.LastIndexOfObjectReference(2, false));
+        int first, last;
+        list.FirstAndLastIndexOfObjectReference(2, out first, out last, false);
+        Assert.Equal(new[] { -1, -1 }, new[] { first, last });
+        Assert.Equal(0, list.RemoveAllObjectReferences(2, false));
 
         var unique = new OrderedList<int>();
         unique.AllowDuplicateItems = false;
@@ -162,6 +172,16 @@ public class FoundationTests
         Assert.Equal(-1, XmlUtilities.ReadIntegerAttributeValueDef(second, "n", -1));
         Assert.Equal(-1, XmlUtilities.ReadIntegerAttributeValueDef(first, "missing", -1));
         Assert.Equal(1.5, XmlUtilities.ReadNumericAttributeValueDef(first, "f", 0), 3);
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(1.5, XmlUtilities.ReadNumericAttributeValueDef(first, "f", 0), 3);
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
         Assert.Equal("", XmlUtilities.ReadStringAttributeValueDef(first, "s", "default"));
         Assert.Equal("default", XmlUtilities.ReadStringAttributeValueDef(second, "s", "default"));
         Assert.True(XmlUtilities.ReadBooleanAttributeValueDef(first, "y", false));

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using BRITETIX;
 using BRITETIX.WindowsAPI;
@@ -40,6 +41,24 @@ public class Win32StandInTests
             Assert.False(watch.Active);
             Assert.Equal(0, watch.Milliseconds);
         }
+
+        // The hourly nudge runs while another thread disposes a running stopwatch.
+        var disposed = new BRITETIX.Stopwatch();
+        disposed.Start();
+        MethodInfo nudge = typeof(BRITETIX.Stopwatch).Assembly.GetType("BRITETIX.StopwatchNudger").GetMethod("Nudge", BindingFlags.NonPublic | BindingFlags.Static);
+        var nudger = new Thread(() => nudge.Invoke(null, null)) { IsBackground = true };
+        var disposer = new Thread(() =>
+        {
+            lock (disposed)
+            {
+                nudger.Start();
+                Thread.Sleep(200);
+                disposed.Dispose();
+            }
+        }) { IsBackground = true };
+        disposer.Start();
+        Assert.True(disposer.Join(5000));
+        Assert.True(nudger.Join(5000));
     }
 
     [Fact]

@@ -261,18 +261,21 @@ static class StopwatchNudger
    }
    static private void Nudge()
    {
+      Stopwatch[] Stopwatches;
       System.Threading.Monitor.Enter(typeof(BRITETIX.StopwatchNudger));
       try
       {
-         // Runs under the class lock, so Register and Unregister cannot change the list while it
-         // is being walked.
-         for(int i = 0; i <= StopwatchList.Count-1; i++)
-             StopwatchList[i].Nudge();
+         // The list is copied under the class lock, so Register and Unregister cannot change it
+         // while it is read. The stopwatches are nudged outside that lock, because a disposing
+         // stopwatch holds its own lock while it waits for the class lock to unregister.
+         Stopwatches = StopwatchList.ToArray();
       }
       finally
       {
          System.Threading.Monitor.Exit(typeof(BRITETIX.StopwatchNudger));
       }
+      for(int i = 0; i <= Stopwatches.Length-1; i++)
+          Stopwatches[i].Nudge();
    }
    static private void TimerMethod(object state)
    {

@@ -33,11 +33,17 @@ public T this[int index] {
 		return this.List[index];
 	}
 	set {
-	  // With the flag set, the value goes to its sorted position, not to index. The list still
-	  // shrinks and grows by one.
+	  // With the flag set, the value goes to its sorted position, not to index. Where Add refuses
+	  // the value, the old item is put back.
 	  if (ignoreIndexWhereItsInappropriate) {
+			T OldItem = List[index];
 			RemoveAt(index);
-			Add(value);
+			try {
+				Add(value);
+			} catch {
+				List.Insert(index, OldItem);
+				throw;
+			}
 		} else {
 	  	throw new System.InvalidOperationException("Setting an item at a specific index in an OrderedList is not permitted.");
 	  }
@@ -189,6 +195,8 @@ public Int32 IndexOfObjectReference(T ItemToFind, [System.Runtime.InteropService
   	LastIndex = this.Count - 1;
   } else
     this.FirstAndLastIndexOf(ItemToFind, out FirstIndex, out LastIndex);
+  if (FirstIndex < 0)
+    return -1;
   for (int i = FirstIndex; i <= LastIndex; i++)
   	if (Object.ReferenceEquals(ItemToFind, List[i]))
   	  return i;
@@ -202,6 +210,8 @@ public Int32 LastIndexOfObjectReference(T ItemToFind, [System.Runtime.InteropSer
   	LastIndex = this.Count - 1;
   } else
     FirstAndLastIndexOf(ItemToFind, out FirstIndex, out LastIndex);
+  if (FirstIndex < 0)
+    return -1;
   for (int i = LastIndex; i >= FirstIndex; i--)
   	if (Object.ReferenceEquals(ItemToFind, List[i]))
   	  return i;
@@ -216,6 +226,9 @@ public void FirstAndLastIndexOfObjectReference(T ItemToFind, out Int32 FirstInde
   } else
 	  FirstAndLastIndexOf(ItemToFind, out SearchFirstIndex, out SearchLastIndex);
   FirstIndex = -1;
+  LastIndex = -1;
+  if (SearchFirstIndex < 0)
+    return;
   for (int i = SearchFirstIndex; i <= SearchLastIndex; i++)
   	if (Object.ReferenceEquals(ItemToFind, List[i])) {
   	  FirstIndex = i;
@@ -298,6 +311,8 @@ public Int32 RemoveAllObjectReferences(T ItemToRemove, [System.Runtime.InteropSe
   } else
     this.FirstAndLastIndexOf(ItemToRemove, out FirstIndex, out LastIndex);
   int Count = 0;
+  if (FirstIndex < 0)
+    return Count;
   // Iterates backward so that removals do not shift items that have not been visited yet.
   for (int i = LastIndex; i >= FirstIndex; i--)
   	if (Object.ReferenceEquals(ItemToRemove, List[i])) {

@@ -219,8 +219,9 @@ namespace BRITETIX
 				for(int column=1; column<Reader.ColumnCount; column++)
 				{
 					// Column 0 holds the identifiers, so language i comes from column i+1. Names
-					// are trimmed so they can match trimmed arguments in IndexOfLanguage.
-					languages[column-1] = CSV_Data[column,0].Trim();
+					// are trimmed so they can match trimmed arguments in IndexOfLanguage; a header
+					// cell missing from a short first row gives an empty name.
+					languages[column-1] = (CSV_Data[column,0] ?? "").Trim();
 				}
 
 				// Find the highest identifier

@@ -24,10 +24,12 @@ public class MemoryFileBuffer : System.IDisposable
 	}
 
 	/// <summary>
-	/// Adopts the given pointer; a later Dispose frees it through NativeHeap.
+	/// Frees the block held so far and adopts the given pointer; a later Dispose frees it through
+	/// NativeHeap.
 	/// </summary>
 	unsafe public void UseNative(byte* buffer, int _size)
 	{
+		ReleaseNative();
 		size = _size;
 		my_buffer = buffer;
 	}

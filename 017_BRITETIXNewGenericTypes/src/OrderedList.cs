@@ -434,9 +434,18 @@ namespace BRITETIX.NewGenericTypes
 				if (ignoreIndexWhereItsInappropriate)
 				{
 					// The item is removed and then re-added so it lands in sorted position rather
-					// than at index.
+					// than at index. Where Add refuses the value, the old item is put back.
+					T OldItem = List[index];
 					RemoveAt(index);
-					Add(value);
+					try
+					{
+						Add(value);
+					}
+					catch
+					{
+						List.Insert(index, OldItem);
+						throw;
+					}
 				}
 				else
 					throw new InvalidOperationException(

@@ -37,9 +37,10 @@ namespace BRITETIX.WindowsAPI
     // Retrieves the calling thread's last-error code value.
     public static uint GetLastError()
     {
-      // Only meaningful right after a failed native call on the same thread, before any other call
-      // that may overwrite the code.
-      return InternalGetLastError();
+      // The code that the runtime kept after the last native call imported with SetLastError=true
+      // on this thread; a direct call to GetLastError could read a code that the runtime has
+      // overwritten since.
+      return (uint)Marshal.GetLastWin32Error();
     }
 
     // Generates the text string that corresponds to a specified error message.

@@ -15,10 +15,10 @@ namespace BRITETIX.WindowsAPI
     // Constants
     public const int HWND_BROADCAST = 0xffff;
     // Places a message in the message queue associated with the thread that created the specified window, and returns without waiting for the thread to process the message.
-    [DllImport("user32.dll", EntryPoint="PostMessage", CharSet=CharSet.Auto)]
+    [DllImport("user32.dll", EntryPoint="PostMessage", CharSet=CharSet.Auto, SetLastError=true)]
     private extern static int InternalPostMessage(IntPtr WindowHandle, uint Msg, IntPtr WParam, IntPtr LParam);
     // Defines a new window message that is guaranteed to be unique throughout the system.
-    [DllImport("user32.dll", EntryPoint="RegisterWindowMessage", CharSet=CharSet.Auto)]
+    [DllImport("user32.dll", EntryPoint="RegisterWindowMessage", CharSet=CharSet.Auto, SetLastError=true)]
     private extern static uint InternalRegisterWindowMessage(string MessageIdentifier);
     // Sends the specified message to a window or windows. The SendMessage function calls the window procedure for the specified window and does not return until the window procedure has processed the message.
     [DllImport("user32.dll", EntryPoint="SendMessage", CharSet=CharSet.Auto)]

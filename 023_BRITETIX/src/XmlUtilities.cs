@@ -220,9 +220,9 @@ namespace BRITETIX {
 				{
 					TmpStr = TmpAttr.Value;
 					TmpStr = TmpStr.Trim();
-					// Parsing follows the current culture, so "1.5" may fail or read differently
-					// where the decimal separator is a comma.
-					Result = Double.TryParse(TmpStr , out Value);
+					// XML holds numbers with a dot as the decimal separator, whatever the current
+					// culture.
+					Result = Double.TryParse(TmpStr , System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out Value);
 				}
 			}
 			
