@@ -125,6 +125,17 @@ public class JigsawTests
         }
     }
 
+    // Writes the configuration that the program reads instead of configuration.xml on this
+    // screen, with one setting replaced; the caller deletes it.
+    static string WriteScreenConfiguration(string setting, string replacement)
+    {
+        Rectangle screen = Screen.PrimaryScreen.Bounds;
+        string folder = Path.GetDirectoryName(Application.ExecutablePath);
+        string screenConfiguration = Path.Combine(folder, "configuration " + screen.Width + "x" + screen.Height + ".xml");
+        File.WriteAllText(screenConfiguration, File.ReadAllText(Path.Combine(folder, "configuration.xml")).Replace(setting, replacement));
+        return screenConfiguration;
+    }
+
     [Fact]
     public void StartsOnATitleScreenThatLeavesOnItsTimeOut()
     {
@@ -337,6 +348,26 @@ public class JigsawTests
             game.TimeOut("ExitTimer");
             Assert.False(game.Form.Visible);
         }
+
+        // A timeout of 0 waits for a click.
+        string screenConfiguration = WriteScreenConfiguration("<ExitScreenTimeOut Milliseconds=\"3000\" />", "<ExitScreenTimeOut Milliseconds=\"0\" />");
+        try
+        {
+            using (var game = new Game())
+            {
+                game.StartPuzzle();
+                game.Click(game.Form.InGameExitButton);
+                Assert.Equal(ProgramState.Exit, game.Form.ProgramState);
+                game.Pump(100);
+                Assert.False(game.Timer("ExitTimer").Enabled);
+                game.Click(500, 400);
+                Assert.False(game.Form.Visible);
+            }
+        }
+        finally
+        {
+            File.Delete(screenConfiguration);
+        }
     }
 
     [Fact]
@@ -352,9 +383,7 @@ public class JigsawTests
             Assert.Equal(new Rectangle(200, 0, 400, 300), game.Form.SpriteEngine.Bounds);
         }
 
-        string folder = Path.GetDirectoryName(Application.ExecutablePath);
-        string screenConfiguration = Path.Combine(folder, "configuration " + screen.Width + "x" + screen.Height + ".xml");
-        File.WriteAllText(screenConfiguration, File.ReadAllText(Path.Combine(folder, "configuration.xml")).Replace("<FullScreen Enabled=\"No\" />", "<FullScreen Enabled=\"Yes\" />"));
+        string screenConfiguration = WriteScreenConfiguration("<FullScreen Enabled=\"No\" />", "<FullScreen Enabled=\"Yes\" />");
         try
         {
             using (var game = new Game())

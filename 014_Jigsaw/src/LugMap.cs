@@ -441,7 +441,7 @@ namespace Jigsaw
 						inner.Height);
 					g.FillRectangle(Brush, FilledAreaOfGraphics);
 
-					Brush = new SolidBrush(Color.White);
+					Brush.Color = Color.White;
 					// Tabs are painted white to add to the shape. Holes are painted black to cut
 					// into it. Holes are drawn after the body, so they cut into it.
 					g.FillRectangle(Brush,
@@ -451,6 +451,7 @@ namespace Jigsaw
 					FillEdgeEllipse(PieceArray[x, y].Top, g, ref Brush);
 					FillEdgeEllipse(PieceArray[x, y].Right, g, ref Brush);
 					FillEdgeEllipse(PieceArray[x, y].Bottom, g, ref Brush);
+					Brush.Dispose();
 				} // using Graphics
 
 				// Base indices, where X and Y are the lower edges
@@ -728,13 +729,13 @@ namespace Jigsaw
 		} // OutputFolder
 
 		/// <summary>
-		/// Brush is passed by ref, so the colour chosen here carries over to the next edge. A flat
-		/// edge reuses the last brush on a zero-sized ellipse.
+		/// The brush's colour chosen here carries over to the next edge. A flat edge reuses the last
+		/// colour on a zero-sized ellipse.
 		/// </summary>
 		private void FillEdgeEllipse(EdgeDetails AEdgeDetails, Graphics g, ref SolidBrush Brush)
 		{
-			if (AEdgeDetails.EdgeType == EdgeType.Lug) Brush = new SolidBrush(Color.White);
-			if (AEdgeDetails.EdgeType == EdgeType.Hole) Brush = new SolidBrush(Color.Black);
+			if (AEdgeDetails.EdgeType == EdgeType.Lug) Brush.Color = Color.White;
+			if (AEdgeDetails.EdgeType == EdgeType.Hole) Brush.Color = Color.Black;
 			g.FillEllipse(Brush, AEdgeDetails.Ellipse);
 		} // FillEdgeEllipse
 

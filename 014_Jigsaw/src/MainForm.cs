@@ -25,6 +25,10 @@ namespace Jigsaw
     System.Windows.Forms.Timer ExitTimer;
     System.Windows.Forms.Timer WellDoneTimer;
     System.Windows.Forms.Timer CloseTitleTimer;
+    // The screens' timeouts from the configuration, in milliseconds; 0 waits for a click.
+    int TitleScreenTimeOut = 5000;
+    int ExitScreenTimeOut = 5000;
+    int WellDoneTimeOut = 100;
     System.ComponentModel.IContainer components;
 
     string fMenuPagesFilename;
@@ -967,7 +971,11 @@ namespace Jigsaw
       LoadRandomBackgroundFromList(TitleScreens);
       ProgramState = ProgramState.Title;
 
-      CloseTitleTimer.Enabled = true;
+      if (TitleScreenTimeOut > 0)
+      {
+        CloseTitleTimer.Interval = TitleScreenTimeOut;
+        CloseTitleTimer.Enabled = true;
+      }
       Sounds.Play("title");
     }
 
@@ -1255,8 +1263,8 @@ namespace Jigsaw
 
     public void PlayJigsaw(string ImageFilename, int NumberOfPiecesWide, int NumberOfPiecesHigh)
     {
-      NumberOfPiecesHighInCurrentPuzzle = NumberOfPiecesWide;
-      NumberOfPiecesWideInCurrentPuzzle = NumberOfPiecesHigh;
+      NumberOfPiecesHighInCurrentPuzzle = NumberOfPiecesHigh;
+      NumberOfPiecesWideInCurrentPuzzle = NumberOfPiecesWide;
 
       RemoveMenuItems();
       MenuButtons.Hide();
@@ -1331,8 +1339,8 @@ namespace Jigsaw
       using (Bitmap Bmp = new Bitmap(Width, Height, PixelFormat.Format32bppArgb))
       using (Graphics Graph = Graphics.FromImage(Bmp))
       {
-        Brush B = new SolidBrush(LockingAreaColor);
-        Graph.FillRectangle(B, 0, 0, Width, Height);
+        using (Brush B = new SolidBrush(LockingAreaColor))
+          Graph.FillRectangle(B, 0, 0, Width, Height);
 
         LockingSurfaceSpriteFrame = new SpriteFrame();
         LockingSurfaceSpriteFrame.SetImage(Bmp, true);
@@ -1661,11 +1669,11 @@ namespace Jigsaw
             else if (Reader.Name == "ScreenAreaLimitingPuzzlePieces")
               ScreenAreaLimitingPuzzlePieces = LoadConfigurationFileReadRectangle(Reader);
             else if (Reader.Name == "TitleScreenTimeOut")
-              CloseTitleTimer.Interval = LoadConfigurationFileReadMilliseconds(CloseTitleTimer.Interval, Reader);
+              TitleScreenTimeOut = LoadConfigurationFileReadMilliseconds(TitleScreenTimeOut, Reader);
             else if (Reader.Name == "ExitScreenTimeOut")
-              ExitTimer.Interval = LoadConfigurationFileReadMilliseconds(ExitTimer.Interval, Reader);
+              ExitScreenTimeOut = LoadConfigurationFileReadMilliseconds(ExitScreenTimeOut, Reader);
             else if (Reader.Name == "WellDoneTimeOut")
-              WellDoneTimer.Interval = LoadConfigurationFileReadMilliseconds(WellDoneTimer.Interval, Reader);
+              WellDoneTimeOut = LoadConfigurationFileReadMilliseconds(WellDoneTimeOut, Reader);
             else if (Reader.Name == "UserSelectablePuzzleSize")
               UserSelectablePuzzleSizes.Add(LoadConfigurationFileReadSize(Reader));
             else if (Reader.Name == "JigsawPieceClippingDuringDragging")
@@ -1891,10 +1899,13 @@ namespace Jigsaw
       Sounds.Play("puzzle complete");
 
 
-      // WellDoneTimer may be zero if want to wait for a tap before proceeding with not
+      // WellDoneTimeOut may be zero if want to wait for a tap before proceeding with not
       // timing.
-      if (WellDoneTimer.Interval > 0)
+      if (WellDoneTimeOut > 0)
+      {
+        WellDoneTimer.Interval = WellDoneTimeOut;
         WellDoneTimer.Enabled = true;
+      }
 
       // If ! CompletedPuzzleComposedOfIndividualPieces then we have the completed puzzle
       // as a single image sprite that is sitting behind it all, move it in front of the
@@ -1933,10 +1944,13 @@ namespace Jigsaw
       // If we have an exit screen then display it and don't actually Close() the form.
       if (Result)
       {
-        // With an exit screen and an interval of 0, the program waits for a click, which calls
+        // With an exit screen and a timeout of 0, the program waits for a click, which calls
         // ExitDone.
-        if (ExitTimer.Interval > 0)
+        if (ExitScreenTimeOut > 0)
+        {
+          ExitTimer.Interval = ExitScreenTimeOut;
           ExitTimer.Enabled = true;
+        }
       }
 
       // Else - we have no exit screen so exit now.
@@ -2179,14 +2193,14 @@ namespace Jigsaw
 
       if (PolicyItem == "send to back")
       {
-        // Only jigsaw pieces are compared, so the piece takes the ZOrder of a piece below it and
-        // never goes behind the locking surface.
+        // Only jigsaw pieces are compared, so the piece takes the ZOrder of the lowest piece below
+        // it and never goes behind the locking surface.
         int Order = Piece.ZOrder;
 
         for (int i = 0; i <= GameSpriteSpace.SpriteCount - 1; i++)
         {
           Sprite Sprite = GameSpriteSpace.Sprites[i];
-          if (SpriteIsAJigsawPiece(Sprite) && (Sprite.ZOrder < Piece.ZOrder))
+          if (SpriteIsAJigsawPiece(Sprite) && (Sprite.ZOrder < Order))
             Order = Sprite.ZOrder;
         }
         Piece.ZOrder = Order;
