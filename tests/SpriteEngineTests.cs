@@ -35,6 +35,8 @@ public class SpriteEngineTests
             Same(Black, host.At(110, 150));
             Same(Color.Red, host.At(310, 150));
             Same(Color.Lime, host.SpriteEngine.Bitmap.GetPixel(10, 280));
+            Assert.True(host.Space.Remove(red));
+            Same(Black, host.At(310, 150));
         }
     }
 
@@ -57,6 +59,19 @@ public class SpriteEngineTests
             Assert.True(frame.ClearNowAndReloadLaterIfNeededAgain());
             standard.Invalidate(false);
             Same(Color.Blue, host.At(190, 90));
+
+            frame.SetImage(frame.Image, true);
+            Same(Color.Blue, ((Bitmap)frame.Image).GetPixel(0, 0));
+            var list = new SpriteFrameList();
+            var set = new SpriteFrame();
+            set.SetImage(new Bitmap(2, 2), false);
+            list.Add(set);
+            list.Add(new SpriteFrame(file));
+            Strip(folder, "picture", 100, 50, Color.Green);
+            Assert.False(list.ClearEachSpriteFrameNowAndReloadLaterIfNeededAgain());
+            Same(Color.Green, ((Bitmap)list[1].Image).GetPixel(0, 0));
+            Assert.Throws<FileNotFoundException>(() => list.FilenameToSpriteFrame(Path.Combine(folder, "missing.png")));
+            Assert.Equal(2, list.Count);
 
             var fromFile = new ImageFileSprite(Strip(folder, "other", 100, 50, Color.Lime));
             host.Space.Add(fromFile);
@@ -81,6 +96,12 @@ public class SpriteEngineTests
             child.RotationAngle = 90;
             Same(Black, host.At(500, 330));
             Same(Color.FromArgb(127, 255, 255), host.At(400, 370));
+            // A child that has children of its own does not clip the siblings drawn after it.
+            ParentSprite inner = Place(new ParentSprite(), parent, 0, 100, 50, 50);
+            Plain(inner, Color.Red, 0, 0, 50, 50);
+            Solid(parent, Color.Yellow, 100, 150, 50, 50);
+            Same(Color.Yellow, host.At(520, 470));
+            Same(Color.Red, host.At(420, 420));
 
             TextSprite text = Place(new TextSprite(), host.Space, 0, 400, 300, 100);
             text.Text = "Jigsaw";
@@ -123,6 +144,12 @@ public class SpriteEngineTests
             sprite.FrameIndex1 = 2;
             Same(Color.Blue, host.At(30, 20));
 
+            var postponed = new FrameSet();
+            postponed.LoadHorizontalStripFromFile(file, 3, true);
+            var sized = new StandardSprite();
+            sized.SetFrameSet(postponed, true);
+            Assert.Equal(new PointF(40, 30), new PointF((float)sized.Width, (float)sized.Height));
+
             var animated = new Animated(frames);
             host.Space.Add(animated);
             animated.X = 400;
@@ -163,6 +190,15 @@ public class SpriteEngineTests
             Assert.Equal(1, clicks);
             Same(Color.Lime, host.At(220, 120));
 
+            // Leaving for empty area, and a press released there.
+            Mouse(host.SpriteEngine, "move", 10, 10);
+            Same(Color.Red, host.At(220, 120));
+            Mouse(host.SpriteEngine, "move", 110, 60);
+            Mouse(host.SpriteEngine, "down", 110, 60);
+            Mouse(host.SpriteEngine, "up", 10, 10);
+            Same(Color.Red, host.At(220, 120));
+            Assert.Equal(1, clicks);
+
             button.Enabled = false;
             Same(Color.Gray, host.At(220, 120));
             Mouse(host.SpriteEngine, "down", 110, 60);
@@ -197,6 +233,14 @@ public class SpriteEngineTests
             Mouse(host.SpriteEngine, "up", 25, 25);
             Assert.Equal(new Sprite[] { cover, over, under }, clicked);
             Assert.Equal(new Sprite[] { cover, over, under }, downs);
+
+            // A layer showing an area away from its space's origin, at half size.
+            Layer offset = host.AddLayer(new RectangleF(400, 300, 400, 300), new RectangleF(0, 150, 200, 150));
+            SolidColorSprite shown = Solid(offset.SpriteSpace, Color.Yellow, 400, 300, 100, 100);
+            Same(Color.Yellow, host.At(50, 350));
+            Mouse(host.SpriteEngine, "down", 25, 175);
+            Mouse(host.SpriteEngine, "up", 25, 175);
+            Assert.Same(shown, clicked[clicked.Count - 1]);
         }
     }
 
@@ -238,6 +282,27 @@ public class SpriteEngineTests
             Assert.Equal(90, other.RotationAngle);
             Same(Color.Blue, host.At(450, 250));
             Assert.Empty(host.Timeline.Events);
+
+            // A follow-on event's unmuted part begins when the one before it ends.
+            now = host.Timeline.Time;
+            var first = new ChangeSpriteXEvent { Sprite = other, StartX = 0, EndX = 100, StartTime = now, EndTime = now + 100 };
+            var next = new ChangeSpriteXEvent { Sprite = other, StartX = 100, EndX = 200, StartTime = 0, EndTime = 300 };
+            next.StartMutePeriod = 50;
+            first.NextEvent = next;
+            host.Timeline.Events.Add(first);
+            Thread.Sleep(200);
+            host.At(0, 0);
+            Assert.Equal(now + 100, next.UnmutedStartTime);
+            Assert.Equal(50, next.StartMutePeriod);
+
+            host.SpriteEngine.Pause();
+            Assert.True(host.SpriteEngine.Paused);
+            long paused = host.SpriteEngine.Time;
+            Thread.Sleep(50);
+            Assert.Equal(paused, host.SpriteEngine.Time);
+            host.SpriteEngine.Unpause();
+            Thread.Sleep(50);
+            Assert.True(host.SpriteEngine.Time > paused);
         }
     }
 
@@ -272,7 +337,7 @@ public class SpriteEngineTests
     {
         string folder = NewFolder();
         Strip(folder, "page 1", 80, 60, Color.Red);
-        Strip(folder, "page 2", 80, 60, Color.Blue);
+        Strip(folder, "page 2", 40, 60, Color.Blue);
         Strip(folder, "page 4", 80, 60, Color.Green);
         Strip(folder, "next page", 20, 20, Color.White, Color.White, Color.White, Color.Gray);
         Strip(folder, "done", 20, 20, Color.Yellow, Color.Yellow, Color.Yellow);
@@ -308,8 +373,21 @@ public class SpriteEngineTests
             Assert.True(pages.CurrentPageIsLastPage);
             Assert.False(pages.GoToNextPage());
 
+            // A click on the background around the last page.
+            Mouse(host.SpriteEngine, "down", 50, 150);
+            Mouse(host.SpriteEngine, "up", 50, 150);
+            Assert.True(clicks[clicks.Count - 2].DoneClicked);
+            Assert.True(clicks[clicks.Count - 1].PageClicked);
+
             pages.Hide();
             Assert.Equal("play bye", sounds[2]);
+            pages.CurrentPageIndex = 0;
+            for (int i = 0; i < 15; i++)
+            {
+                Thread.Sleep(20);
+                Application.DoEvents();
+            }
+            Assert.Equal(0, pages.CurrentPageIndex);
         }
     }
 }

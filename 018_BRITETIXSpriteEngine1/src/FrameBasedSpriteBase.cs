@@ -104,9 +104,12 @@ namespace BRITETIX.SpriteEngine1 {
 			Invalidate(true);
 		}
 		/// <summary>
-		/// Requires ProtectedFrameSet to be non-null.
+		/// Requires ProtectedFrameSet to be non-null. A set whose loading was postponed is loaded
+		/// here, because its frame size is known only once it is loaded.
 		/// </summary>
 		protected void ProtectedSetWidthAndHeightFromFrameSet() {
+			if (!ProtectedFrameSet.FrameWidthAndHeightKnown)
+				ProtectedFrameSet.LoadNowFromFilenameIfNotAlreadyLoaded();
 			Width = ProtectedFrameSet.FrameWidth;
 			Height = ProtectedFrameSet.FrameHeight;
 		}

@@ -95,13 +95,15 @@ namespace BRITETIX.SpriteEngine1
 		{}
 
 		/// <summary>
-		/// The mid-transition frame is owned here and disposed with the sprite.
+		/// The mid-transition frame is owned here and disposed with the sprite, and the frame
+		/// events still scheduled are taken off the timeline.
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
 			base.Dispose(disposing);
 			if (disposing)
 			{
+				StopFrameRequests();
 				if (fMidTransitionFrame != null)
 				{
 					fMidTransitionFrame.Dispose();

@@ -17,7 +17,6 @@ namespace BRITETIX.SpriteEngine1
             {
                 if ((fFilename != value) && (Frame1 != null))
                 {
-                    fFilename = value;
                     // An empty name clears the frame; Width, Height and invalidation are left
                     // untouched in this branch.
                     if (value == "")
@@ -33,6 +32,8 @@ namespace BRITETIX.SpriteEngine1
                         Height = Frame1.Image.Height;
                         Invalidate(true);
                     }
+                    // Recorded only once loaded, so a name whose load threw can be assigned again.
+                    fFilename = value;
                 }
             }
             get

@@ -236,14 +236,16 @@ namespace BRITETIX.SpriteEngine1
             fMatrix1 = new Matrix();
             fMatrix1.Translate(-fSpriteSpaceArea.Left, -fSpriteSpaceArea.Top, MatrixOrder.Prepend);
             fMatrix1.Rotate((float)-SpriteSpaceAreaRotationAngle, MatrixOrder.Prepend);
-            // Matrix2 extends Matrix1 into display coordinates. A 640 by 512 sprite area shown in
-            // 1280 by 1024 scales by 2, applied before the display-left and display-top offset.
+            // Matrix2 extends Matrix1 into display coordinates: the display steps are appended, so
+            // they apply after Matrix1. A 640 by 512 sprite area shown in 1280 by 1024 scales by 2,
+            // then turns about the display area's top-left corner, which then moves to the
+            // display-left and display-top offset.
             fMatrix2 = fMatrix1.Clone();
             float lDisplayWidthFactor = fDisplayArea.Width / fSpriteSpaceArea.Width;
             float lDisplayHeightFactor = fDisplayArea.Height / fSpriteSpaceArea.Height;
-            fMatrix2.Translate(fDisplayArea.Left, fDisplayArea.Top, MatrixOrder.Prepend);
-            fMatrix2.Scale(lDisplayWidthFactor, lDisplayHeightFactor, MatrixOrder.Prepend);
-            fMatrix2.Rotate((float)DisplayAreaRotationAngle, MatrixOrder.Prepend);
+            fMatrix2.Scale(lDisplayWidthFactor, lDisplayHeightFactor, MatrixOrder.Append);
+            fMatrix2.Rotate((float)DisplayAreaRotationAngle, MatrixOrder.Append);
+            fMatrix2.Translate(fDisplayArea.Left, fDisplayArea.Top, MatrixOrder.Append);
         }
         
         /// <summary>

@@ -330,9 +330,10 @@ namespace BRITETIX.SpriteEngine1
           PlayOrStopPageSounds (SoundEventType.StopOnShow, value);
           PlayOrStopPageSounds (SoundEventType.PlayOnShow, value);
 
-          // This only starts the timer when it is idle. A page change while it runs keeps the old
-          // interval until the next tick.
-          TriggerTimerIfNecessary();
+          // This only starts the timer when it is idle and the pages are shown. A page change
+          // while it runs keeps the old interval until the next tick.
+          if (Visible)
+            TriggerTimerIfNecessary();
           }
         }
       }
@@ -688,6 +689,7 @@ namespace BRITETIX.SpriteEngine1
 
       fBackgroundSprite = new SolidColorSprite();
       fBackgroundSprite.Color = Color.Black;
+      fBackgroundSprite.ClickEvent += new SpriteEngineMouseEventHandler(ButtonClicked);
       fPageSprite = new StandardSprite();
       fPageSprite.ClickEvent += new SpriteEngineMouseEventHandler(ButtonClicked);
 

@@ -433,7 +433,10 @@ public abstract class Sprite : ColorControlSpriteContainer
 		set
 		{
 			// Storing a clone of the value isn't necessary because the region
-			// is not referred to by anything other than the sprite.
+			// is not referred to by anything other than the sprite, which disposes the one it
+			// replaces.
+			if (fChildLimitingRegion != null && fChildLimitingRegion != value)
+				fChildLimitingRegion.Dispose();
 			fChildLimitingRegion = value;
 			Invalidate(true);
 		}
@@ -660,12 +663,14 @@ public abstract class Sprite : ColorControlSpriteContainer
 		// clipping in place, we'll use a Region object.
 
 		// The clip is read, and set below, in device coordinates: the ones that the regions below
-		// are transformed into.
+		// are transformed into. The caller's clip is kept to be put back at the end.
 		Region OldClip;
+		Region CallerClip;
 		using (Matrix WorldTransform = Graphics.Transform)
 		{
 			Graphics.ResetTransform();
 			OldClip = Graphics.Clip;
+			CallerClip = Graphics.Clip;
 			Graphics.Transform = WorldTransform;
 		}
 
@@ -786,6 +791,15 @@ public abstract class Sprite : ColorControlSpriteContainer
 		}
 		finally
 		{
+			// The narrowed clip is taken off again, so later siblings and the caller are not
+			// clipped to this sprite's area.
+			using (Matrix WorldTransform = Graphics.Transform)
+			{
+				Graphics.ResetTransform();
+				Graphics.Clip = CallerClip;
+				Graphics.Transform = WorldTransform;
+			}
+			CallerClip.Dispose();
 			OldClip.Dispose();
 		}
 	}

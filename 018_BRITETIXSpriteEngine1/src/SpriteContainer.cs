@@ -123,6 +123,8 @@ public abstract class SpriteContainer : DisposableObject
     bool result = false;
     if (SupportsContainment && ASprite.Parent == this)
     {
+      // Invalidated while still attached, as in RemoveAt, so the area it covered gets repainted.
+      ASprite.Invalidate(true);
       result = SpriteList.Remove(ASprite);
       ASprite.fParent = null;
       if (DisposeOfRemovedSprite)

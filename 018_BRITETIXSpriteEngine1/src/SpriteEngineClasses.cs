@@ -37,9 +37,9 @@ bool AllSucceeded;
   int iEnd = Count-1;
   for ( i=0 ; i<=iEnd ; i=i+1 ) {
     CurrentSpriteFrame = this[i];
-    // Because && short-circuits, once one frame returns false (it has no filename), the remaining
-    // frames are not cleared.
-    AllSucceeded = AllSucceeded  &&  CurrentSpriteFrame.ClearNowAndReloadLaterIfNeededAgain();
+    // The call is made before combining with &&, so the remaining frames are cleared even after
+    // one returns false (it has no filename).
+    AllSucceeded = CurrentSpriteFrame.ClearNowAndReloadLaterIfNeededAgain()  &&  AllSucceeded;
     }
   return AllSucceeded ;
 }
@@ -108,6 +108,7 @@ int ExSpriteFrameIndex ;
       }
     catch {
       WrkSpriteFrame.Dispose();
+      throw;
       }
     }
   return WrkSpriteFrame;
@@ -261,14 +262,17 @@ public void SetImage( Image i , bool UseACloneNotThisExactInstance )
       if ( Object.ReferenceEquals( fImage , i ) )
         return;  // this action would have no effect, leaving the state exactly the same as it was before
 
+  // The clone is taken before Clear, which disposes i when i is this frame's own image.
+  object o = null;
+  if ( UseACloneNotThisExactInstance )
+    o = i.Clone();
+
   Clear();
 
   // With cloning, the frame owns a separate copy and the caller keeps ownership of i. Without
   // cloning, the frame takes i and disposes it on Clear. In both cases the filename is cleared, so
   // the image is never reloaded from disk.
   if ( UseACloneNotThisExactInstance ) {
-    object o;
-    o = i.Clone();
     fImage = (Image)o;
     }
   else {

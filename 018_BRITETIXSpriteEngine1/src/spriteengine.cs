@@ -189,14 +189,14 @@ namespace BRITETIX.SpriteEngine1 {
         
         public bool Paused {
             get {
-                return this.StopWatch.Active;
+                return !this.StopWatch.Active;
             }
             set {
                 if (value) {
-                    this.StopWatch.Start();
+                    this.StopWatch.Stop();
                 }
                 else {
-                    this.StopWatch.Stop();
+                    this.StopWatch.Start();
                 }
             }
         }
@@ -371,7 +371,9 @@ namespace BRITETIX.SpriteEngine1 {
                                                             TempRegion = new Region(PreTransformSpriteRect);
                                                             try {
                                                                 TempRegion.Transform(CombinedMatrix);
-                                                                TempRegion.Intersect(g.Clip);
+                                                                using (Region ClipRegion = g.Clip) {
+                                                                    TempRegion.Intersect(ClipRegion);
+                                                                }
                                                                 TempRegionNotEmpty = !TempRegion.IsEmpty(g);
                                                             }
                                                             finally {
@@ -629,6 +631,18 @@ namespace BRITETIX.SpriteEngine1 {
                             }
                         }
                     }
+                }
+            }
+            // Over empty area the pointer has left every sprite, and a release still goes to the
+            // sprites that were pressed.
+            if ((sprite1stack == null)) {
+                SpriteEngineMouseEventArgs te = new SpriteEngineMouseEventArgs();
+                te.Time = Time_;
+                te.Button = null;
+                te.SpriteEnginePoint = this.fLastMousePosition;
+                this.OnSpriteMouseMove(te);
+                if (MouseUp) {
+                    this.HandleMouseUp(e, Time_, this.fLastMousePosition);
                 }
             }
         }

@@ -60,9 +60,15 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents {
 		internal void TriggerNextEvent(Int64 TimeOfTrigger, Timeline ATimeline) {
 			if (NextEvent != null && !NextEvent.Active) {
 				Int64 oldDuration = NextEvent.Duration;
-				NextEvent.StartTime = TimeOfTrigger - NextEvent.StartMutePeriod;
+				Int64 oldStartMutePeriod = NextEvent.StartMutePeriod;
+				Int64 oldEndMutePeriod = NextEvent.EndMutePeriod;
+				NextEvent.StartTime = TimeOfTrigger - oldStartMutePeriod;
 				// Restores the length, because moving StartTime alone leaves EndTime where it was.
 				NextEvent.Duration = oldDuration;
+				// The time setters keep the old unmuted times, so the mutes are put back to move
+				// with the event.
+				NextEvent.StartMutePeriod = oldStartMutePeriod;
+				NextEvent.EndMutePeriod = oldEndMutePeriod;
 				SpriteEngineEvent tempSpriteEngineEvent_Ref = NextEvent;
 				// The link is cleared before starting, so the chain fires once.
 				fNextEvent = null;
