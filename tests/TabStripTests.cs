@@ -168,6 +168,23 @@ public class TabStripTests
                 Mouse(host.Strip, "move", x, 20);
             Mouse(host.Strip, "up", x, 20);
             Assert.Equal(new[] { "Last", "One" }, host.Order);
+
+            // One quick move past the centres of two tabs.
+            host.Strip.Tabs[host.Strip.Tabs.Add()].Text = "Third";
+            host.At(0, 0);
+            x = host["Last"].X + 30;
+            Mouse(host.Strip, "move", x, 20);
+            Mouse(host.Strip, "down", x, 20);
+            Mouse(host.Strip, "move", x + 10, 20);
+            Mouse(host.Strip, "move", x + 400, 20);
+            Mouse(host.Strip, "up", x + 400, 20);
+            Assert.Equal(new[] { "One", "Third", "Last" }, host.Order);
+
+            host.Strip.Tabs.SelectedTabIndex = 1;
+            host.Events.Clear();
+            host.Strip.Tabs.Clear();
+            Assert.Null(host.Strip.SelectedTab);
+            Assert.Equal(new[] { "changing Third", "changed none" }, host.Events);
         }
     }
 

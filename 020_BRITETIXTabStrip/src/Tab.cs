@@ -289,6 +289,7 @@ namespace BRITETIX.TabStrip
 					x = GetCalculatedX();
 
 					MovementStartTime = TabSet.TabSets.TabStrip.Stopwatch.Milliseconds;
+					MovementEndTime = MovementStartTime.Value;
 					MovementStartX = x;
 					MovementDestX = Value;
 
@@ -379,7 +380,8 @@ namespace BRITETIX.TabStrip
 			if (MovementDuration <= 0)
 				return MovementDestX;
 
-			long ElapsedMovementTime = StopwatchTime - MovementStartTime.Value;
+			// Capped at the duration, so a movement that has run its time gives its destination.
+			long ElapsedMovementTime = Math.Min(StopwatchTime - MovementStartTime.Value, MovementDuration);
 
 			int Distance = MovementDestX - MovementStartX;
 

@@ -135,11 +135,11 @@ namespace BRITETIX.TabStrip
 
         public void Clear()
         {
-            // Removes directly from the list, so SelectedTab is not cleared, no selection events
-            // are raised and no redraw is requested.
+            // Each tab goes through RemoveAt, so the selection is cleared with its events, and the
+            // tab widths and a redraw are requested.
             while (Count > 0)
             {
-                Tabs.RemoveAt(0);
+                RemoveAt(0);
             }
         }
 

@@ -461,8 +461,8 @@ namespace BRITETIX.TabStrip
                     dragX = DragTab.X;
                 else
                     dragX = DragTab.X + DragTab.Width;
-                // dragIndex is read once before the loop. After a swap, later comparisons still
-                // use the old index.
+                // The dragged tab moves into the place of each neighbour whose centre it passes,
+                // and dragIndex follows it, so one quick move past several tabs keeps their order.
                 int dragIndex = Tabs.IndexOf(DragTab);
                 for (int i = 0; i < Tabs.Count; i++)
                 {
@@ -474,14 +474,16 @@ namespace BRITETIX.TabStrip
                         {
                             if (i > dragIndex)
                             {
-                                Tabs.SwapTabs(i, dragIndex);
+                                Tabs.ChangeTabIndex(dragIndex, i);
+                                dragIndex = i;
                             }
                         }
                         else if (centreX > dragX)
                         {
                             if (i < dragIndex)
                             {
-                                Tabs.SwapTabs(i, dragIndex);
+                                Tabs.ChangeTabIndex(dragIndex, i);
+                                dragIndex = i;
                             }
                         }
                     }
@@ -1167,10 +1169,11 @@ namespace BRITETIX.TabStrip
         {
             if (disposing)
             {
-                // Unsubscribes the idle handler so a disposed control is no longer called on each
-                // idle pass. A new delegate over the same method and target removes the earlier
-                // subscription.
+                // Unsubscribes the idle and exit handlers so a disposed control is no longer called
+                // on each idle pass, nor kept alive by the static events. A new delegate over the
+                // same method and target removes the earlier subscription.
                 Application.Idle -= new EventHandler(Application_Idle);
+                Application.ApplicationExit -= new EventHandler(Application_ApplicationExit);
                 ((DisposableObject)this.Stopwatch).Dispose();
                 if (Bitmap != null)
                 {
