@@ -775,8 +775,9 @@ namespace BRITETIX.SpriteEngine1
       }
 
     /// <summary>
-    /// Unparsable coordinates keep the current position. Boolean options are true only for a
-    /// case-insensitive "TRUE"; any other text sets them to false.
+    /// Unparsable coordinates keep the current position; like all XML numbers they take a dot as
+    /// the decimal separator. Boolean options are true only for a case-insensitive "TRUE"; any
+    /// other text sets them to false.
     /// </summary>
     private void HandleButtonInXML (XmlNode ANode, ButtonSprite Button)
       {
@@ -791,10 +792,10 @@ namespace BRITETIX.SpriteEngine1
         string ANodeAttributeValue = Attribute.Value;
 
         if (ANodeAttributeName == "ButtonX")
-          Button.X = Delphi.StrToFloatDef (ANodeAttributeValue, Button.X);
+          Button.X = XmlUtilities.ReadNumericAttributeValueDef (ANode, ANodeAttributeName, Button.X);
 
         if (ANodeAttributeName == "ButtonY")
-          Button.Y = Delphi.StrToFloatDef (ANodeAttributeValue, Button.Y);
+          Button.Y = XmlUtilities.ReadNumericAttributeValueDef (ANode, ANodeAttributeName, Button.Y);
 
         if (Button == PreviousPageButton)
           {
