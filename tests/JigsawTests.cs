@@ -361,6 +361,7 @@ public class JigsawTests
                 game.Pump(100);
                 Assert.False(game.Timer("ExitTimer").Enabled);
                 game.Click(500, 400);
+                game.Pump(100);
                 Assert.False(game.Form.Visible);
             }
         }
