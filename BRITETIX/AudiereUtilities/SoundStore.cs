@@ -21,20 +21,20 @@ namespace BRITETIX.AudiereUtilities
 		private AudioDevice fDefaultDevice;
 
 		DisposingNamedObjectList<SoundEffect> List;
-		bool DisposeOfAllSoundEffects;
+		bool fCloseDefaultDeviceDuringDisposal;
 		/// <summary>
-		/// This property is backed by DisposeOfAllSoundEffects, but it only decides whether Dispose
-		/// closes the default device; the sound effects are disposed either way.
+		/// Decides only whether Dispose closes the default device; the sound effects are disposed
+		/// either way.
 		/// </summary>
 		public bool CloseDefaultDeviceDuringDisposal
 		{
 			get
 			{
-				return DisposeOfAllSoundEffects;
+				return fCloseDefaultDeviceDuringDisposal;
 			}
 			set
 			{
-				DisposeOfAllSoundEffects = value;
+				fCloseDefaultDeviceDuringDisposal = value;
 			}
 		}
 		public void set_PitchShift(string SoundName, float value)
@@ -142,7 +142,7 @@ namespace BRITETIX.AudiereUtilities
 		public SoundStore()
 		{
 			List = new DisposingNamedObjectList<SoundEffect>();
-			DisposeOfAllSoundEffects = true;
+			fCloseDefaultDeviceDuringDisposal = true;
 			// Lookups, duplicate checks and removal all ignore case, so "Boom" and "boom" are one
 			// sound.
 			List.NameComparer = StringComparer.OrdinalIgnoreCase;
@@ -286,7 +286,7 @@ namespace BRITETIX.AudiereUtilities
 		public void Dispose()
 		{
 			List.DisposeOfAllDisposableItemsAndRemoveThemFromList();
-			if (DisposeOfAllSoundEffects)
+			if (fCloseDefaultDeviceDuringDisposal)
 			{
 				CloseDefaultDevice();
 			}
