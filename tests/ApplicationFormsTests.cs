@@ -10,7 +10,7 @@ using BRITETIX.SpriteEngine1;
 using Xunit;
 using static EngineHost;
 
-// 002: the sprite-engine application forms, run the way a program built on them runs them, with
+// The sprite-engine application forms in BRITETIX/, run the way a program built on them runs them, with
 // the forms example's files beside the program.
 public class ApplicationFormsTests
 {

@@ -69,7 +69,7 @@ namespace BRITETIX {
 				fGoodbyePagesDisplayer.Parent = InitialSpriteSpace;
 				// The page covers the whole virtual screen, e.g. an 800 by 600 virtual screen
 				// gives (0, 0, 800, 600).
-				fGoodbyePagesDisplayer.TargetRectangle = new RectangleF(0, 0, (float) VirtualScreenWidth, (float) VirtualScreenHeight);
+				fGoodbyePagesDisplayer.TargetRectangle = new RectangleF(0, 0, VirtualScreenWidth, VirtualScreenHeight);
 				fGoodbyePagesDisplayer.ClickEvent += new PageDisplayerClickEventHandler(fGoodbyePagesDisplayer_ClickEvent);
 				// Both displayers share the sound handlers, so page sounds always go through the
 				// same SoundStore.
@@ -81,7 +81,7 @@ namespace BRITETIX {
 				//create special title page displayer
 				fTitlePagesDisplayer = new PageDisplayer(TitlePagesFolder);
 				fTitlePagesDisplayer.Parent = InitialSpriteSpace;
-				fTitlePagesDisplayer.TargetRectangle = new RectangleF(0, 0, (float) VirtualScreenWidth, (float) VirtualScreenHeight);
+				fTitlePagesDisplayer.TargetRectangle = new RectangleF(0, 0, VirtualScreenWidth, VirtualScreenHeight);
 				fTitlePagesDisplayer.ClickEvent += new PageDisplayerClickEventHandler(TitlePagesDisplayer_ClickEvent);
 				fTitlePagesDisplayer.PlaySoundEvent += new PageSoundEventHandler(TitleAndGoodbyePagesDisplayers_PlaySoundEvent);
 				fTitlePagesDisplayer.StopSoundEvent += new PageSoundEventHandler(TitleAndGoodbyePagesDisplayers_StopSoundEvent);

@@ -762,7 +762,7 @@ namespace BRITETIX
                         // Keys.A to Z equal the capital letters 'A' to 'Z' and Keys.Space equals '
                         // ', so the key code itself can be stored as the character. The buffer
                         // therefore only ever holds capitals, digits and spaces.
-                        CharacterToStore = (char)(int)e.KeyCode;
+                        CharacterToStore = (char)e.KeyCode;
                     }
                     EasterEggKeyBuffer.Add(CharacterToStore);
                     int EasterEggTriggerIndex;

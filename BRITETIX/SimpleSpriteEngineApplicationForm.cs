@@ -198,16 +198,16 @@ namespace BRITETIX {
                 // The field is cleared first, so a repeated CustomDispose does not dispose the
                 // displayer twice.
                 if (fHelpPagesDisplayer != null) {
-                    PageDisplayer foo = fHelpPagesDisplayer;
+                    PageDisplayer displayer = fHelpPagesDisplayer;
                     fHelpPagesDisplayer = null;
-                    foo.Dispose();
+                    displayer.Dispose();
                 }
                 DisposeOfMenuPageElementsIfTheyHaveNoParent();
                 // The frame goes after the background sprite that holds it as Frame1.
                 if (fMenuBackgroundSpriteFrame != null) {
-                    SpriteFrame foo = fMenuBackgroundSpriteFrame;
+                    SpriteFrame frame = fMenuBackgroundSpriteFrame;
                     fMenuBackgroundSpriteFrame = null;
-                    foo.Dispose();
+                    frame.Dispose();
                 }
             }
         }
@@ -230,18 +230,18 @@ namespace BRITETIX {
                 return;
             }
             fMenuBackgroundSprite = new StandardSprite();
-            string foo = FindGraphicFileOrLogError(MenuPageFolder, "background", true);
-            fMenuBackgroundSpriteFrame = new SpriteFrame(foo, false);
+            string filename = FindGraphicFileOrLogError(MenuPageFolder, "background", true);
+            fMenuBackgroundSpriteFrame = new SpriteFrame(filename, false);
             MenuBackgroundSprite.Frame1 = MenuBackgroundSpriteFrame;
             MenuBackgroundSprite.Rectangle = new RectangleF(
                     0, 0, VirtualScreenWidth, VirtualScreenHeight);
-            foo = FindGraphicFileOrLogError(MenuPageFolder, "exit button", true);
+            filename = FindGraphicFileOrLogError(MenuPageFolder, "exit button", true);
             // The image is cut into a 3 by 1 grid of 3 frames, which the button owns and loads
             // right away.
-            fMenuExitButton = new ButtonSpriteWithClickSound(true, foo, 3, 1, 3, false);
+            fMenuExitButton = new ButtonSpriteWithClickSound(true, filename, 3, 1, 3, false);
 
-            foo = FindGraphicFileOrLogError(MenuPageFolder, "help button", true);
-            fMenuHelpButton = new ButtonSpriteWithClickSound(true, foo, 3, 1, 3, false);
+            filename = FindGraphicFileOrLogError(MenuPageFolder, "help button", true);
+            fMenuHelpButton = new ButtonSpriteWithClickSound(true, filename, 3, 1, 3, false);
 
             // Play buttons are looked up as "play button 1", "play button 2", and so on, stopping
             // at the first missing number. For the first one only, a plain "play button" also
@@ -340,34 +340,34 @@ namespace BRITETIX {
         private void DisposeOfMenuPageElementsIfTheyHaveNoParent() {
             if (fMenuBackgroundSprite != null) {
                 if (MenuBackgroundSprite.Parent == null) {
-                    Sprite foo = fMenuBackgroundSprite;
+                    Sprite sprite = fMenuBackgroundSprite;
                     fMenuBackgroundSprite = null;
-                    foo.Dispose();
+                    sprite.Dispose();
 
                 }
             }
             if (fMenuExitButton != null) {
                 if (MenuExitButton.Parent == null) {
-                    Sprite foo = fMenuExitButton;
+                    Sprite sprite = fMenuExitButton;
                     fMenuExitButton = null;
-                    foo.Dispose();
+                    sprite.Dispose();
                 }
             }
             for (int i = 0; i != MenuPlayButtons.Count; i++) {
                 if (fMenuPlayButtons[i] != null) {
                     if (MenuPlayButtons[i].Parent == null) {
-                        Sprite foo = fMenuPlayButtons[i];
+                        Sprite sprite = fMenuPlayButtons[i];
                         fMenuPlayButtons[i] = null;
-                        foo.Dispose();
+                        sprite.Dispose();
 
                     }
                 }
             }
             if (fMenuHelpButton != null) {
                 if (MenuHelpButton.Parent == null) {
-                    Sprite foo = fMenuHelpButton;
+                    Sprite sprite = fMenuHelpButton;
                     fMenuHelpButton = null;
-                    foo.Dispose();
+                    sprite.Dispose();
 
                 }
             }
