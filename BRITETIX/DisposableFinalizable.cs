@@ -1,12 +1,10 @@
 using System;
-using System.Runtime.InteropServices;
 
 
 namespace BRITETIX
 {
 
 
-[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 public abstract class DisposableObject : IDisposable
 {
    protected abstract void Dispose(bool disposing);
@@ -37,7 +35,6 @@ public abstract class DisposableObject : IDisposable
 } // end DisposableObject 
 
 
-[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 public abstract class FinalizableObject : DisposableObject
 {
    ~FinalizableObject()
@@ -50,7 +47,6 @@ public abstract class FinalizableObject : DisposableObject
 } // end FinalizableObject 
 
 
-[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 public sealed class Stopwatch : DisposableObject
 {
    private bool         fActive;
@@ -241,7 +237,6 @@ public sealed class Stopwatch : DisposableObject
 // This class's sole purpose is to nudge registered
 // stopwatches every so often, so that wraparounds
 // of the tick count are noticed.
-[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 static class StopwatchNudger
 {
    static private System.Collections.Generic.List<Stopwatch> StopwatchList;
@@ -341,7 +336,6 @@ static class StopwatchNudger
 
 // this class is mainly about providing the fastest load time possible for
 // lists of strings, e.g. word lists.
-[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 public class StringList
 {
    public bool AllStringLengthsAreEqual
@@ -378,7 +372,7 @@ public class StringList
       System.Diagnostics.Debug.Assert(s != null, "BRITETIX.StringList.Add(s: System.String): System.Int32 precondition assigned(s)" );
       List.Add(s);
       // Always returns 0, not the new item's index.
-      return default(int) ;
+      return 0;
    }
    public void Clear() { List.Clear(); }
 
