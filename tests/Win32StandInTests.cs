@@ -7,7 +7,7 @@ using BRITETIX.WindowsAPI;
 using Xunit;
 
 // 022 and 009 over the Windows API stand-in, and the jobs that rest on it: BRITETIX's Stopwatch,
-// 005's FeatureUnlocker and 021's Wallpaper.
+// BRITETIX's FeatureUnlocker and 021's Wallpaper.
 public class Win32StandInTests
 {
     static string WallpaperState()
