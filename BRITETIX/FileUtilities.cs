@@ -1,10 +1,8 @@
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 
 namespace BRITETIX {
 
-    [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
     public static class FileUtilities {
         /// <summary>
         /// Extensions are tried in the order given, so the first one in the list that exists wins.
