@@ -6,7 +6,7 @@ using BRITETIX;
 using BRITETIX.WindowsAPI;
 using Xunit;
 
-// 022 and 009 over the Windows API stand-in, and the jobs that rest on it: BRITETIX's Stopwatch,
+// 022 and BRITETIX/SystemUtilities over the Windows API stand-in, and the jobs that rest on it: BRITETIX's Stopwatch,
 // BRITETIX's FeatureUnlocker and 021's Wallpaper.
 public class Win32StandInTests
 {

@@ -2,10 +2,8 @@ namespace BRITETIX.SystemUtilities
 {
 
 using System;
-using System.Runtime.InteropServices;
 using BRITETIX.WindowsAPI;
 
-[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 public class Errors
 {
     public static void RaiseLastOSError()
@@ -23,12 +21,11 @@ public class Errors
 
     public static string SysErrorMessage(uint ErrorCode)
     {
-        uint dwFlags = 0x3200;
+        uint dwFlags = BRITETIX.WindowsAPI.Errors.FORMAT_MESSAGE_FROM_SYSTEM
+            | BRITETIX.WindowsAPI.Errors.FORMAT_MESSAGE_IGNORE_INSERTS
+            | BRITETIX.WindowsAPI.Errors.FORMAT_MESSAGE_ARGUMENT_ARRAY;
         string result;
-        unchecked
-        {
-            BRITETIX.WindowsAPI.Errors.FormatMessage(dwFlags, IntPtr.Zero, ErrorCode, 0u, out result, IntPtr.Zero, 512);
-        }
+        BRITETIX.WindowsAPI.Errors.FormatMessage(dwFlags, IntPtr.Zero, ErrorCode, 0u, out result, IntPtr.Zero, 512);
         return result;
     }
 }
