@@ -10,7 +10,6 @@ namespace BRITETIX
 	//This class allows direct access to the bitmap data stored in memory.
 	//The format of the bitmap pixels is always ARGB (32bpp), with 8 bits per channel.
 	
-	[StructLayout(LayoutKind.Auto, CharSet =CharSet.Auto)]
 	public class BitmapArray:FinalizableObject
 	{
 		private int fStride;
@@ -100,9 +99,9 @@ namespace BRITETIX
 			uint PixelRecord;
 			// The mask selects the alpha byte. The setter clears it and then ORs in the clamped
 			// value, so the other three channels are left unchanged.
-			uint v = (uint)byte.MaxValue << 24;
+			uint Mask = (uint)byte.MaxValue << 24;
 			PixelRecord = (uint)PixelArray[index];
-			PixelRecord = PixelRecord & ~v;
+			PixelRecord = PixelRecord & ~Mask;
 			PixelRecord = PixelRecord | ((uint)value << 24);
 			PixelArray[index] = (int)PixelRecord;
 		}
@@ -110,9 +109,9 @@ namespace BRITETIX
 		public int get_PixelsA(int index)
 		{
 			uint PixelRecord;
-			uint v = (uint)byte.MaxValue << 24;
+			uint Mask = (uint)byte.MaxValue << 24;
 			PixelRecord = (uint)PixelArray[index];
-			PixelRecord = PixelRecord & v;
+			PixelRecord = PixelRecord & Mask;
 			// Shifting down leaves a channel value in the range 0..255.
 			PixelRecord = PixelRecord >> 24;
 			return Convert.ToInt32(PixelRecord);
@@ -132,9 +131,9 @@ namespace BRITETIX
 		{
 			value = GraphicUtilities.RestrictColorElementRange(value);
 			uint PixelRecord;
-			uint v = byte.MaxValue << 16;
+			uint Mask = byte.MaxValue << 16;
 			PixelRecord = (uint)PixelArray[index];
-			PixelRecord = PixelRecord & ~v;
+			PixelRecord = PixelRecord & ~Mask;
 			PixelRecord = PixelRecord | Convert.ToUInt32(value << 16);
 			PixelArray[index] = (int)PixelRecord;
 		}
@@ -142,9 +141,9 @@ namespace BRITETIX
 		public int get_PixelsR(int index)
 		{
 			uint PixelRecord;
-			uint v = byte.MaxValue << 16;
+			uint Mask = byte.MaxValue << 16;
 			PixelRecord = (uint)PixelArray[index];
-			PixelRecord = PixelRecord & v;
+			PixelRecord = PixelRecord & Mask;
 			PixelRecord = PixelRecord >> 16;
 			return Convert.ToInt32(PixelRecord);
 		}
@@ -163,9 +162,9 @@ namespace BRITETIX
 		{
 			value = GraphicUtilities.RestrictColorElementRange(value);
 			uint PixelRecord;
-			uint v = byte.MaxValue << 8;
+			uint Mask = byte.MaxValue << 8;
 			PixelRecord = (uint)PixelArray[index];
-			PixelRecord = PixelRecord & ~v;
+			PixelRecord = PixelRecord & ~Mask;
 			PixelRecord = PixelRecord | Convert.ToUInt32(value << 8);
 			PixelArray[index] = (int)PixelRecord;
 		}
@@ -173,9 +172,9 @@ namespace BRITETIX
 		public int get_PixelsG(int index)
 		{
 			uint PixelRecord;
-			uint v = byte.MaxValue << 8;
+			uint Mask = byte.MaxValue << 8;
 			PixelRecord = (uint)PixelArray[index];
-			PixelRecord = PixelRecord & v;
+			PixelRecord = PixelRecord & Mask;
 			PixelRecord = PixelRecord >> 8;
 			return Convert.ToInt32(PixelRecord);
 		}
@@ -194,9 +193,9 @@ namespace BRITETIX
 		{
 			value = GraphicUtilities.RestrictColorElementRange(value);
 			uint PixelRecord;
-			uint v = byte.MaxValue;
+			uint Mask = byte.MaxValue;
 			PixelRecord = (uint)PixelArray[index];
-			PixelRecord = PixelRecord & ~v;
+			PixelRecord = PixelRecord & ~Mask;
 			PixelRecord = PixelRecord | Convert.ToUInt32(value);
 			PixelArray[index] = (int)PixelRecord;
 		}
@@ -204,9 +203,9 @@ namespace BRITETIX
 		public int get_PixelsB(int index)
 		{
 			uint PixelRecord;
-			uint v = byte.MaxValue;
+			uint Mask = byte.MaxValue;
 			PixelRecord = (uint)PixelArray[index];
-			PixelRecord = PixelRecord & v;
+			PixelRecord = PixelRecord & Mask;
 			return Convert.ToInt32(PixelRecord);
 		}
 

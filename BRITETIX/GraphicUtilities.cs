@@ -23,7 +23,6 @@ namespace BRITETIX
 		public int b;
 	}
 
-	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 	public static class GraphicUtilities
 	{
 		//Drawing functions...
@@ -83,12 +82,12 @@ namespace BRITETIX
         {
             // GDI+ takes upper-left, upper-right and lower-left in this order and derives the
             // fourth corner itself.
-            PointF[] k = new PointF[3];
-            k[0] = new PointF(DestRectangle.Left, DestRectangle.Top);
-            k[1] = new PointF(DestRectangle.Right, DestRectangle.Top);
-            k[2] = new PointF(DestRectangle.Left, DestRectangle.Bottom);
+            PointF[] Corners = new PointF[3];
+            Corners[0] = new PointF(DestRectangle.Left, DestRectangle.Top);
+            Corners[1] = new PointF(DestRectangle.Right, DestRectangle.Top);
+            Corners[2] = new PointF(DestRectangle.Left, DestRectangle.Bottom);
 
-            DrawImage(DestGraphics, SourceImage, SourceRectangle, k, A, R, G, B);
+            DrawImage(DestGraphics, SourceImage, SourceRectangle, Corners, A, R, G, B);
         }
 
 
