@@ -1,13 +1,8 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Drawing;
 
 namespace BRITETIX
 {
-    /// <summary>
-    /// This attribute has no layout effect on a static class, which holds no instance fields.
-    /// </summary>
-    [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
     public static class BRITETIXMath
     {
 
