@@ -9,7 +9,7 @@ using BRITETIX.SpriteEngine1;
 using Jigsaw;
 using Xunit;
 
-// 014: the Jigsaw's MainForm as Main starts it, with the data shipped beside the program, driven
+// Jigsaw/: the Jigsaw's MainForm as Main starts it, with the data shipped beside the program, driven
 // through the sprite engine's mouse input at points of its 1024x768 virtual screen.
 public class JigsawTests
 {

@@ -1,11 +1,9 @@
 using BRITETIX;
 using System.Drawing;
-using System.Runtime.InteropServices;
 
 
 namespace Jigsaw
 {
-	[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 	public class PieceDetails
 	{
 		public EdgeDetails Left;

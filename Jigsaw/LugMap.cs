@@ -4,12 +4,10 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
 using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 
 
 namespace Jigsaw
 {
-	[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 	public class LugMap
 	{
 		private int FNumberOfPiecesWide;

@@ -119,7 +119,7 @@ namespace Jigsaw
     FrameSet fNewButtonFrameSet;
     FrameSet fPictureButtonFrameSet;
     FrameSet fInGameExitButtonFrameSet;
-    FrameSet fReturnFromPreviewButtonFrameFrameSet;
+    FrameSet fReturnFromPreviewButtonFrameSet;
 
     Sprite fPieceWeAreDragging;
     PointF fPieceDragStartMouseXY;
@@ -421,8 +421,8 @@ namespace Jigsaw
       string s = GetGraphicsFilename("return from preview button", false);
       if (s != "")
       {
-        ReturnFromPreviewButtonFrameFrameSet = new FrameSet();
-        ReturnFromPreviewButtonFrameFrameSet.LoadHorizontalStripFromFile(s, 3, false);
+        ReturnFromPreviewButtonFrameSet = new FrameSet();
+        ReturnFromPreviewButtonFrameSet.LoadHorizontalStripFromFile(s, 3, false);
       }
     }
 
@@ -537,10 +537,10 @@ namespace Jigsaw
       OverEverythingSpriteSpace.Add(PreviewPictureSprite);
 
 
-      if (ReturnFromPreviewButtonFrameFrameSet != null)
+      if (ReturnFromPreviewButtonFrameSet != null)
       {
         ReturnFromPreviewButton = new ButtonSprite();
-        ReturnFromPreviewButton.SetFrameSet(ReturnFromPreviewButtonFrameFrameSet, true);
+        ReturnFromPreviewButton.SetFrameSet(ReturnFromPreviewButtonFrameSet, true);
         OverEverythingSpriteSpace.Add(ReturnFromPreviewButton);
         ReturnFromPreviewButton.Hide();
         ReturnFromPreviewButton.XY = ReturnFromPreviewButtonPosition;
@@ -1554,26 +1554,26 @@ namespace Jigsaw
 
       // Load and rescale the original image.
       // We rescale it first so the lug sizes are based on the on-screen size of the puzzle.
-      using (Bitmap Image1 = new Bitmap(ImageFilename))
+      using (Bitmap SourceImage = new Bitmap(ImageFilename))
       {
         // The image is resized to its on-screen size before it is cut. This keeps the piece and
         // lug pixel sizes equal to the values PlayJigsaw later works out from the same
         // GetOnScreenPuzzleImageSize and GetLugSize calls.
-        Size ImageSize = GetOnScreenPuzzleImageSize(Image1, NumberOfPiecesWide, NumberOfPiecesHigh);
-        Bitmap Image2 = new Bitmap(ImageSize.Width, ImageSize.Height, PixelFormat.Format32bppArgb);
+        Size ImageSize = GetOnScreenPuzzleImageSize(SourceImage, NumberOfPiecesWide, NumberOfPiecesHigh);
+        Bitmap ScaledImage = new Bitmap(ImageSize.Width, ImageSize.Height, PixelFormat.Format32bppArgb);
         try
         {
-          using (Graphics G = Graphics.FromImage(Image2))
+          using (Graphics G = Graphics.FromImage(ScaledImage))
           {
-            G.DrawImage(Image1, new Rectangle(0, 0, Image2.Width, Image2.Height));
+            G.DrawImage(SourceImage, new Rectangle(0, 0, ScaledImage.Width, ScaledImage.Height));
           }
-          BRITETIX.BitmapArray JigsawPieceImages = new BRITETIX.BitmapArray(Image2);
+          BRITETIX.BitmapArray JigsawPieceImages = new BRITETIX.BitmapArray(ScaledImage);
           try
           {
             // The pixels now live in the BitmapArray, so the scaled bitmap is released early. It
             // is set to null so the outer finally does not dispose it a second time.
-            Image2.Dispose();
-            Image2 = null;
+            ScaledImage.Dispose();
+            ScaledImage = null;
 
             LugMap Map = new LugMap(NumberOfPiecesWide, NumberOfPiecesHigh);
             Map.OutputFolder = Folder;
@@ -1596,8 +1596,8 @@ namespace Jigsaw
         }
         finally
         {
-          if (Image2 != null)
-            Image2.Dispose();
+          if (ScaledImage != null)
+            ScaledImage.Dispose();
         }
       }
     }
@@ -1677,17 +1677,17 @@ namespace Jigsaw
             else if (Reader.Name == "UserSelectablePuzzleSize")
               UserSelectablePuzzleSizes.Add(LoadConfigurationFileReadSize(Reader));
             else if (Reader.Name == "JigsawPieceClippingDuringDragging")
-              JigsawPieceClippingDuringDraggingEnabled = LoadConfigurationFileReadReadEnabled(Reader);
+              JigsawPieceClippingDuringDraggingEnabled = LoadConfigurationFileReadEnabled(Reader);
             else if (Reader.Name == "TitleSoundPlaysToEnd")
-              TitleSoundPlaysToEndEnabled = LoadConfigurationFileReadReadEnabled(Reader);
+              TitleSoundPlaysToEndEnabled = LoadConfigurationFileReadEnabled(Reader);
             else if (Reader.Name == "FullScreen")
-              FullScreenEnabled = LoadConfigurationFileReadReadEnabled(Reader);
+              FullScreenEnabled = LoadConfigurationFileReadEnabled(Reader);
             else if (Reader.Name == "Sound")
-              SoundEnabled = LoadConfigurationFileReadReadEnabled(Reader);
+              SoundEnabled = LoadConfigurationFileReadEnabled(Reader);
             else if (Reader.Name == "LugsMustRemainInLimitedArea")
-              LugsMustRemainInLimitedArea = LoadConfigurationFileReadReadEnabled(Reader);
+              LugsMustRemainInLimitedArea = LoadConfigurationFileReadEnabled(Reader);
             else if (Reader.Name == "CompletedPuzzleComposedOfIndividualPieces")
-              CompletedPuzzleComposedOfIndividualPieces = LoadConfigurationFileReadReadEnabled(Reader);
+              CompletedPuzzleComposedOfIndividualPieces = LoadConfigurationFileReadEnabled(Reader);
             else if (Reader.Name == "LockingArea")
               LockingAreaColor = LoadConfigurationFileReadRGBA(Reader);
             else if (Reader.Name == "ShowingPictureBackground")
@@ -1711,7 +1711,7 @@ namespace Jigsaw
             }
             else if (Reader.Name == "PreventButtonClickSounds")
             {
-              if (!GetTextStringIntoDisposingList("PreventButtonClickSounds", Reader))
+              if (!GetTextStringIntoPreventButtonClickSoundsList("PreventButtonClickSounds", Reader))
                 return;
             }
           }
@@ -1923,9 +1923,9 @@ namespace Jigsaw
     public void ExitProgram()
     {
       ProgramState = ProgramState.Exit;
-      bool Result = ExitScreens.Count > 0;
+      bool ExitScreensExist = ExitScreens.Count > 0;
 
-      if (Result)
+      if (ExitScreensExist)
       {
         LoadRandomBackgroundFromList(ExitScreens);
         GameLayer.Hide();
@@ -1942,7 +1942,7 @@ namespace Jigsaw
       Sounds.Play("exit");
 
       // If we have an exit screen then display it and don't actually Close() the form.
-      if (Result)
+      if (ExitScreensExist)
       {
         // With an exit screen and a timeout of 0, the program waits for a click, which calls
         // ExitDone.
@@ -2172,18 +2172,17 @@ namespace Jigsaw
 
     public void ExecuteOccupiedSpacePolicyItem(Sprite Piece, string PolicyItem, long Time)
     {
-      int Left;
-      double Right;
-      int Top;
-      double Bottom;
+      int PuzzleCentreX;
+      double PieceCentreX;
+      int PuzzleCentreY;
+      double PieceCentreY;
 
-      // Left and Top are the centre of the completed-puzzle area, and Right and Bottom are the
-      // centre of the piece. "Outward" moves the piece away from that centre. Example: area centre
-      // X 512 and piece centre X 300 give a negative v, so the piece moves left.
-      Left = ScreenAreaOccupiedByCompletedPuzzle.X + ScreenAreaOccupiedByCompletedPuzzle.Width / 2;
-      Top = ScreenAreaOccupiedByCompletedPuzzle.Y + ScreenAreaOccupiedByCompletedPuzzle.Height / 2;
-      Right = Piece.Width / 2 + Piece.X;
-      Bottom = Piece.Height / 2 + Piece.Y;
+      // "Outward" moves the piece away from the centre of the completed-puzzle area. Example: area
+      // centre X 512 and piece centre X 300 give a negative v, so the piece moves left.
+      PuzzleCentreX = ScreenAreaOccupiedByCompletedPuzzle.X + ScreenAreaOccupiedByCompletedPuzzle.Width / 2;
+      PuzzleCentreY = ScreenAreaOccupiedByCompletedPuzzle.Y + ScreenAreaOccupiedByCompletedPuzzle.Height / 2;
+      PieceCentreX = Piece.Width / 2 + Piece.X;
+      PieceCentreY = Piece.Height / 2 + Piece.Y;
       if (PolicyItem == "hide")
         Piece.Hide();
       if (PolicyItem == "show")
@@ -2238,7 +2237,7 @@ namespace Jigsaw
       if (PolicyItemIsThis("offset x outward", out v, PolicyItem))
       {
         v = Math.Abs(v);
-        if (Left > Right)
+        if (PuzzleCentreX > PieceCentreX)
           v = -v;
         PointF XY = Piece.XY;
         XY.X = (float)(XY.X + v * PieceSizeInCurrentPuzzle.Width);
@@ -2248,7 +2247,7 @@ namespace Jigsaw
       if (PolicyItemIsThis("offset y outward", out v, PolicyItem))
       {
         v = Math.Abs(v);
-        if (Top > Bottom)
+        if (PuzzleCentreY > PieceCentreY)
           v = -v;
         PointF XY = Piece.XY;
         XY.Y = (float)(XY.Y + v * PieceSizeInCurrentPuzzle.Height);
@@ -2280,7 +2279,7 @@ namespace Jigsaw
       if (PolicyItemIsThis("move x outward", out v, PolicyItem))
       {
         v = Math.Abs(v);
-        if (Left > Right)
+        if (PuzzleCentreX > PieceCentreX)
           v = -v;
 
         var MoveEvent = new ChangeSpriteXEvent();
@@ -2295,7 +2294,7 @@ namespace Jigsaw
       if (PolicyItemIsThis("move y outward", out v, PolicyItem))
       {
         v = Math.Abs(v);
-        if (Top > Bottom)
+        if (PuzzleCentreY > PieceCentreY)
           v = -v;
 
         var MoveEvent = new ChangeSpriteYEvent();
@@ -2307,7 +2306,7 @@ namespace Jigsaw
         Timeline.Events.Add(MoveEvent);
       }
 
-      var q = new PointF();
+      var Destination = new PointF();
 
       // Targets are tried one piece-step away in this order: up-left, up-right, down-right,
       // down-left, up, right, down, left. A target is taken if no piece sits at exactly that
@@ -2315,43 +2314,43 @@ namespace Jigsaw
       // occupied.
       if (PolicyItemIsThis("move xy", out v, PolicyItem))
       {
-        q.X = (float)(Piece.X - v * PieceSizeInCurrentPuzzle.Width);
-        q.Y = (float)(Piece.Y - v * PieceSizeInCurrentPuzzle.Height);
-        if (JigsawPieceExistsAtLocation(q))
+        Destination.X = (float)(Piece.X - v * PieceSizeInCurrentPuzzle.Width);
+        Destination.Y = (float)(Piece.Y - v * PieceSizeInCurrentPuzzle.Height);
+        if (JigsawPieceExistsAtLocation(Destination))
         {
-          q.X = (float)(Piece.X + v * PieceSizeInCurrentPuzzle.Width);
-          q.Y = (float)(Piece.Y - v * PieceSizeInCurrentPuzzle.Height);
-          if (JigsawPieceExistsAtLocation(q))
+          Destination.X = (float)(Piece.X + v * PieceSizeInCurrentPuzzle.Width);
+          Destination.Y = (float)(Piece.Y - v * PieceSizeInCurrentPuzzle.Height);
+          if (JigsawPieceExistsAtLocation(Destination))
           {
-            q.X = (float)(Piece.X + v * PieceSizeInCurrentPuzzle.Width);
-            q.Y = (float)(Piece.Y + v * PieceSizeInCurrentPuzzle.Height);
-            if (JigsawPieceExistsAtLocation(q))
+            Destination.X = (float)(Piece.X + v * PieceSizeInCurrentPuzzle.Width);
+            Destination.Y = (float)(Piece.Y + v * PieceSizeInCurrentPuzzle.Height);
+            if (JigsawPieceExistsAtLocation(Destination))
             {
-              q.X = (float)(Piece.X - v * PieceSizeInCurrentPuzzle.Width);
-              q.Y = (float)(Piece.Y + v * PieceSizeInCurrentPuzzle.Height);
-              if (JigsawPieceExistsAtLocation(q))
+              Destination.X = (float)(Piece.X - v * PieceSizeInCurrentPuzzle.Width);
+              Destination.Y = (float)(Piece.Y + v * PieceSizeInCurrentPuzzle.Height);
+              if (JigsawPieceExistsAtLocation(Destination))
               {
-                q.X = (float)(Piece.X);
-                q.Y = (float)(Piece.Y - v * PieceSizeInCurrentPuzzle.Height);
-                if (JigsawPieceExistsAtLocation(q))
+                Destination.X = (float)(Piece.X);
+                Destination.Y = (float)(Piece.Y - v * PieceSizeInCurrentPuzzle.Height);
+                if (JigsawPieceExistsAtLocation(Destination))
                 {
-                  q.X = (float)(Piece.X + v * PieceSizeInCurrentPuzzle.Width);
-                  q.Y = (float)(Piece.Y);
-                  if (JigsawPieceExistsAtLocation(q))
+                  Destination.X = (float)(Piece.X + v * PieceSizeInCurrentPuzzle.Width);
+                  Destination.Y = (float)(Piece.Y);
+                  if (JigsawPieceExistsAtLocation(Destination))
                   {
-                    q.X = (float)(Piece.X);
-                    q.Y = (float)(Piece.Y + v * PieceSizeInCurrentPuzzle.Height);
-                    if (JigsawPieceExistsAtLocation(q))
+                    Destination.X = (float)(Piece.X);
+                    Destination.Y = (float)(Piece.Y + v * PieceSizeInCurrentPuzzle.Height);
+                    if (JigsawPieceExistsAtLocation(Destination))
                     {
-                      q.X = (float)(Piece.X - v * PieceSizeInCurrentPuzzle.Width);
-                      q.Y = (float)(Piece.Y);
-                      if (JigsawPieceExistsAtLocation(q))
+                      Destination.X = (float)(Piece.X - v * PieceSizeInCurrentPuzzle.Width);
+                      Destination.Y = (float)(Piece.Y);
+                      if (JigsawPieceExistsAtLocation(Destination))
                       {
                         // Each axis is -1, 0 or 1, and (0,0) is never returned, so the piece
                         // always moves.
                         PointF F = FindFirstNonZeroBetweenMinusOneAndOne();
-                        q.X = (float)(Piece.X + v * F.X * PieceSizeInCurrentPuzzle.Width);
-                        q.Y = (float)(Piece.Y + v * F.Y * PieceSizeInCurrentPuzzle.Height);
+                        Destination.X = (float)(Piece.X + v * F.X * PieceSizeInCurrentPuzzle.Width);
+                        Destination.Y = (float)(Piece.Y + v * F.Y * PieceSizeInCurrentPuzzle.Height);
                       }
                     }
                   }
@@ -2364,9 +2363,9 @@ namespace Jigsaw
         var MoveEvent = new ChangeSpriteXYEvent();
         MoveEvent.Sprite = Piece;
         MoveEvent.StartX = Piece.XY.X;
-        MoveEvent.EndX = q.X;
+        MoveEvent.EndX = Destination.X;
         MoveEvent.StartY = Piece.XY.Y;
-        MoveEvent.EndY = q.Y;
+        MoveEvent.EndY = Destination.Y;
         MoveEvent.StartTime = Time;
         MoveEvent.Duration = 300;
         Timeline.Events.Add(MoveEvent);
@@ -2375,14 +2374,14 @@ namespace Jigsaw
       if (PolicyItem == "fling")
       {
         // A flung piece gets up to 10 tries to land where no other piece body is.
-        q = GetRandomPiecePositionOutsideOfLockingArea(10);
+        Destination = GetRandomPiecePositionOutsideOfLockingArea(10);
 
         var MoveEvent = new ChangeSpriteXYEvent();
         MoveEvent.Sprite = Piece;
         MoveEvent.StartX = Piece.XY.X;
-        MoveEvent.EndX = q.X;
+        MoveEvent.EndX = Destination.X;
         MoveEvent.StartY = Piece.XY.Y;
-        MoveEvent.EndY = q.Y;
+        MoveEvent.EndY = Destination.Y;
         MoveEvent.StartTime = Time;
         MoveEvent.Duration = 300;
         Timeline.Events.Add(MoveEvent);
@@ -2733,7 +2732,7 @@ namespace Jigsaw
 
     public FrameSet InGameExitButtonFrameSet { get => fInGameExitButtonFrameSet;  set => fInGameExitButtonFrameSet = value; }
 
-    public FrameSet ReturnFromPreviewButtonFrameFrameSet { get => fReturnFromPreviewButtonFrameFrameSet;  set => fReturnFromPreviewButtonFrameFrameSet = value; }
+    public FrameSet ReturnFromPreviewButtonFrameSet { get => fReturnFromPreviewButtonFrameSet;  set => fReturnFromPreviewButtonFrameSet = value; }
 
     public Sprite PieceWeAreDragging { get => fPieceWeAreDragging;  set => fPieceWeAreDragging = value; }
 
@@ -2799,14 +2798,14 @@ namespace Jigsaw
       string Filename = Reader.GetAttribute("Filename");
       if (Filename != null)
       {
-        string Filename2 = Reader.GetAttribute("MouseOverFilename");
-        string Filename3 = Reader.GetAttribute("MouseDownFilename");
+        string MouseOverFilename = Reader.GetAttribute("MouseOverFilename");
+        string MouseDownFilename = Reader.GetAttribute("MouseDownFilename");
 
         Filename = Path.Combine(PuzzlesFolder, Filename);
-        if (Filename2 != null)
-          Filename2 = Path.Combine(PuzzlesFolder, Filename2);
-        if (Filename3 != null)
-          Filename3 = Path.Combine(PuzzlesFolder, Filename3);
+        if (MouseOverFilename != null)
+          MouseOverFilename = Path.Combine(PuzzlesFolder, MouseOverFilename);
+        if (MouseDownFilename != null)
+          MouseDownFilename = Path.Combine(PuzzlesFolder, MouseDownFilename);
 
         int X = StrToIntDef(Reader.GetAttribute("X"), 0);
         int Y = StrToIntDef(Reader.GetAttribute("Y"), 0);
@@ -2814,29 +2813,29 @@ namespace Jigsaw
 
         ButtonSprite Button;
 
-        SpriteFrame Sprite1 = new SpriteFrame();
+        SpriteFrame UpFrame = new SpriteFrame();
         // Each frame goes into the list before it is loaded, so RemoveMenuItems disposes it even
         // if loading fails later.
-        MenuItemSpriteFrames.Add(Sprite1);
-        Sprite1.LoadFromFile(Filename);
+        MenuItemSpriteFrames.Add(UpFrame);
+        UpFrame.LoadFromFile(Filename);
 
         // The mouse-over and mouse-down images fall back to the normal image when their attributes
         // are missing.
-        SpriteFrame Sprite2 = Sprite1;
-        SpriteFrame Sprite3 = Sprite1;
+        SpriteFrame OverFrame = UpFrame;
+        SpriteFrame MouseDownFrame = UpFrame;
 
-        if (Filename2 != null)
+        if (MouseOverFilename != null)
         {
-          Sprite2 = new SpriteFrame();
-          MenuItemSpriteFrames.Add(Sprite2);
-          Sprite2.LoadFromFile(Filename2);
+          OverFrame = new SpriteFrame();
+          MenuItemSpriteFrames.Add(OverFrame);
+          OverFrame.LoadFromFile(MouseOverFilename);
         }
 
-        if (Filename3 != null)
+        if (MouseDownFilename != null)
         {
-          Sprite3 = new SpriteFrame();
-          MenuItemSpriteFrames.Add(Sprite3);
-          Sprite3.LoadFromFile(Filename3);
+          MouseDownFrame = new SpriteFrame();
+          MenuItemSpriteFrames.Add(MouseDownFrame);
+          MouseDownFrame.LoadFromFile(MouseDownFilename);
         }
 
 
@@ -2847,15 +2846,15 @@ namespace Jigsaw
         Button.Y = Y;
         Button.Width = Width;
         // Width comes from the XML (default 1), and height keeps the thumbnail's aspect ratio.
-        Button.Height = AspectRatioGetHeight(Sprite1.Image.Width, Sprite1.Image.Height, Width);
-        Button.UpFrame = Sprite1;
-        Button.DownFrame = Sprite1;
-        Button.UpOverFrame = Sprite2;
-        Button.DownOverFrame = Sprite2;
-        Button.UpMouseDownFrame = Sprite3;
-        Button.DownMouseDownFrame = Sprite3;
-        Button.UpDisabledFrame = Sprite1;
-        Button.DownDisabledFrame = Sprite1;
+        Button.Height = AspectRatioGetHeight(UpFrame.Image.Width, UpFrame.Image.Height, Width);
+        Button.UpFrame = UpFrame;
+        Button.DownFrame = UpFrame;
+        Button.UpOverFrame = OverFrame;
+        Button.DownOverFrame = OverFrame;
+        Button.UpMouseDownFrame = MouseDownFrame;
+        Button.DownMouseDownFrame = MouseDownFrame;
+        Button.UpDisabledFrame = UpFrame;
+        Button.DownDisabledFrame = UpFrame;
         // The full path of the thumbnail is stored as the name. A click passes this name to
         // PlayJigsaw as the image to cut, so the thumbnail file is also the puzzle image.
         Button.Name = Filename;
@@ -2987,7 +2986,7 @@ namespace Jigsaw
 
 
 
-    bool LoadConfigurationFileReadReadEnabled(XmlTextReader Reader)
+    bool LoadConfigurationFileReadEnabled(XmlTextReader Reader)
     {
       return LoadConfigurationFileReadBool("Enabled", Reader);
     }
@@ -3087,7 +3086,7 @@ namespace Jigsaw
 
 
 
-    bool GetTextStringIntoDisposingList(string EndTag, XmlTextReader Reader)
+    bool GetTextStringIntoPreventButtonClickSoundsList(string EndTag, XmlTextReader Reader)
     {
       if (Reader.IsEmptyElement)
         return true;
