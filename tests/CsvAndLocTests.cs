@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using BRITETIX;
 using Xunit;
 
-// The CSV reader and writer in BRITETIX/, and 015's Loc over the languages.csv beside the program.
+// The CSV reader and writer in BRITETIX/, and its Loc over the languages.csv beside the program.
 public class CsvAndLocTests
 {
     static CsvReader Reader(string text)

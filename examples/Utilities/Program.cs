@@ -1,7 +1,7 @@
 // An example of four library folders used the way a caller uses them:
 //   Utilities <input.csv> <output.csv> <wallpaper image> [LANGUAGE:<name>]
 // reads the CSV file value by value (BRITETIX CsvReader) and writes it back out (BRITETIX CsvWriter),
-// prints text by id in the chosen language from languages.csv (015 Loc), sets and reads back a
+// prints text by id in the chosen language from languages.csv (BRITETIX Loc), sets and reads back a
 // feature flag (BRITETIX FeatureUnlocker) and sets the wallpaper (021 Wallpaper).
 using System;
 using System.IO;
