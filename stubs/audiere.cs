@@ -1,4 +1,4 @@
-// Stand-in for the native audiere audio library (audiere.dll) that 016 ManagedAudiere wraps.
+// Stand-in for the native audiere audio library (audiere.dll) that ManagedAudiere/ wraps.
 // The native library is served by no registry here and the audio device is not rebuilt: this
 // keeps the native side's state (devices, sound effects and their volume, pan, pitch shift and
 // playing state) in unmanaged memory, recognises WAV (RIFF/WAVE) and Ogg (OggS) files when a
@@ -103,10 +103,10 @@ internal static unsafe class Module1
 
 	// The std helpers: Assign copies a handle, Release clears one, Copy copies a buffer, and
 	// Transfer moves a cursor, leaving the source cleared.
-	internal static void xj(std.Handle* target, std.Handle* source) { *target = *source; }
-	internal static void xk(std.Handle* target) { *target = default(std.Handle); }
-	internal static void xr(std.Buffer* target, std.Buffer* source) { *target = *source; }
-	internal static void xs(std.Cursor* target, std.Cursor* source)
+	internal static void AssignHandle(std.Handle* target, std.Handle* source) { *target = *source; }
+	internal static void ReleaseHandle(std.Handle* target) { *target = default(std.Handle); }
+	internal static void CopyBuffer(std.Buffer* target, std.Buffer* source) { *target = *source; }
+	internal static void TransferCursor(std.Cursor* target, std.Cursor* source)
 	{
 		*target = *source;
 		*source = default(std.Cursor);

@@ -6,7 +6,7 @@ using BRITETIX.AudiereUtilities;
 using ManagedAudiere;
 using Xunit;
 
-// The SoundStore of BRITETIX/AudiereUtilities over 016 ManagedAudiere and the audiere stand-in, as the game uses it.
+// The SoundStore of BRITETIX/AudiereUtilities over ManagedAudiere and the audiere stand-in, as the game uses it.
 public class SoundStoreTests
 {
     static string Folder(params string[] names)

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using Microsoft.VisualC;
 
 namespace std
 {
@@ -10,54 +9,41 @@ namespace std
 	/// added or reordered here.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Size = 28)]
-	[NativeCppClass]
 	[UnsafeValueType]
-	[DebugInfoInPDB]
-	[MiscellaneousBits(64)]
 	internal struct Handle
 	{
 		/// <summary>
 		/// Assign and Release take raw pointers, so both handles must point at live native memory
 		/// for the whole call.
 		/// </summary>
-		[SpecialName]
 		public unsafe static void Assign(Handle* target, Handle* source)
 		{
-			Module1.xj(target, source);
+			Module1.AssignHandle(target, source);
 		}
 
-		[SpecialName]
 		public unsafe static void Release(Handle* target)
 		{
-			Module1.xk(target);
+			Module1.ReleaseHandle(target);
 		}
 	}
 }
 namespace std
 {
-	[NativeCppClass]
-	[MiscellaneousBits(64)]
-	[DebugInfoInPDB]
 	internal struct Buffer
 	{
-		[SpecialName]
 		public unsafe static void Copy(Buffer* target, Buffer* source)
 		{
-			Module1.xr(target, source);
+			Module1.CopyBuffer(target, source);
 		}
 	}
 }
 namespace std
 {
-	[NativeCppClass]
-	[DebugInfoInPDB]
-	[MiscellaneousBits(64)]
 	internal struct Token
 	{
 		/// <summary>
 		/// Initialize does nothing, so target is left unchanged after the call.
 		/// </summary>
-		[SpecialName]
 		public unsafe static void Initialize(Token* target, Token* source)
 		{
 		}
@@ -65,15 +51,11 @@ namespace std
 }
 namespace std
 {
-	[NativeCppClass]
-	[DebugInfoInPDB]
-	[MiscellaneousBits(64)]
 	internal struct Record
 	{
 		/// <summary>
 		/// Clear has an empty body and leaves both target and source as they were.
 		/// </summary>
-		[SpecialName]
 		public unsafe static void Clear(Record* target, Record* source)
 		{
 		}
@@ -81,15 +63,11 @@ namespace std
 }
 namespace std
 {
-	[NativeCppClass]
-	[DebugInfoInPDB]
-	[MiscellaneousBits(64)]
 	internal struct Slot
 	{
 		/// <summary>
 		/// Reset has an empty body, so calling it has no effect on either slot.
 		/// </summary>
-		[SpecialName]
 		public unsafe static void Reset(Slot* target, Slot* source)
 		{
 		}
@@ -97,15 +75,11 @@ namespace std
 }
 namespace std
 {
-	[NativeCppClass]
-	[MiscellaneousBits(64)]
-	[DebugInfoInPDB]
 	internal struct Cursor
 	{
-		[SpecialName]
 		public unsafe static void Transfer(Cursor* target, Cursor* source)
 		{
-			Module1.xs(target, source);
+			Module1.TransferCursor(target, source);
 		}
 	}
 }

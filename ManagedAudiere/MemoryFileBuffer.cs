@@ -37,7 +37,7 @@ public class MemoryFileBuffer : System.IDisposable
 	unsafe private void ReleaseNative()
 	{
 		if (my_buffer != null)
-			NativeHeap.Free((void*)my_buffer);
+			NativeHeap.Free(my_buffer);
 	}
 
 	unsafe public byte* GetNative()
@@ -56,22 +56,21 @@ public class MemoryFileBuffer : System.IDisposable
 	unsafe public byte[] GetBuffer()
 	{
 		int i;
-		int j = size;
-		byte[] buffer = new byte[j];
+		byte[] buffer = new byte[size];
 		for (i = 0; i < size; i++)
 		{
-			buffer[i] = *((byte*)my_buffer + i);
+			buffer[i] = *(my_buffer + i);
 		}
 		return buffer;
 	}
 
-	unsafe protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
+	unsafe protected virtual void Dispose(bool disposing)
 	{
 		if (disposing)
 		{
 			if (my_buffer != null)
 			{
-				NativeHeap.Free((void*)my_buffer);
+				NativeHeap.Free(my_buffer);
 				// Nulling the pointer makes any repeated Dispose skip the free.
 				my_buffer = null;
 			}
