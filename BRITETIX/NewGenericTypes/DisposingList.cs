@@ -41,7 +41,7 @@ namespace BRITETIX.NewGenericTypes
 				T CurrentObject = this[i];
 				if (CurrentObject is IDisposable)
 				{
-					IDisposable Disposable = (IDisposable) (object) CurrentObject;
+					IDisposable Disposable = (IDisposable) CurrentObject;
 					Disposable.Dispose();
 				}
 			}
@@ -58,7 +58,7 @@ namespace BRITETIX.NewGenericTypes
 					// The item is removed before it is disposed and i is not advanced, because the
 					// next item has moved into slot i.
 					RemoveAt(i);
-					IDisposable Disposable = (IDisposable) (object) CurrentObject;
+					IDisposable Disposable = (IDisposable) CurrentObject;
 					Disposable.Dispose();
 				}
 				else

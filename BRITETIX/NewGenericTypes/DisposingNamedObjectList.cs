@@ -22,7 +22,7 @@ namespace BRITETIX.NewGenericTypes
 				T CurrentObject = get_Object(i);
 				if (CurrentObject is IDisposable)
 				{
-					IDisposable Disposable = (IDisposable) (object) CurrentObject;
+					IDisposable Disposable = (IDisposable) CurrentObject;
 					Disposable.Dispose();
 				}
 			}
@@ -39,7 +39,7 @@ namespace BRITETIX.NewGenericTypes
 					// The entry is removed first and i stays the same because later entries shift
 					// down into slot i.
 					RemoveAt(i);
-					IDisposable Disposable = (IDisposable) (object) CurrentObject;
+					IDisposable Disposable = (IDisposable) CurrentObject;
 					Disposable.Dispose();
 				}
 				else
