@@ -9,7 +9,7 @@ using BRITETIX.SpriteEngine1.TimelineEvents;
 using Xunit;
 using static EngineHost;
 
-// 018: the sprite engine on a form, with sprite spaces, layers, sprites and a timeline.
+// BRITETIX/SpriteEngine1: the sprite engine on a form, with sprite spaces, layers, sprites and a timeline.
 public class SpriteEngineTests
 {
     static readonly Color Black = Color.FromArgb(0, 0, 0);

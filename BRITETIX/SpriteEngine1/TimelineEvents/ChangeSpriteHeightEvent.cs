@@ -1,45 +1,39 @@
 namespace BRITETIX.SpriteEngine1.TimelineEvents
 {
    using System;
-   using System.Runtime.InteropServices;
 
    // ===================================================================
-   [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
-   public class ChangeSpriteRelativeYEvent
-   : SpriteEvent
+   public class ChangeSpriteHeightEvent
+   : FromCurrentStateSpriteEvent
    {
       // --------------------------------------------------------------
-      // fStartY
-      private double fStartY;
+      // fStartHeight
+      private double fStartHeight;
       // --------------------------------------------------------------
-      public double StartY
-      { get { return fStartY; } }
+      public double StartHeight
+      { get { return fStartHeight; } set { fStartHeight = value; } }
 
       // --------------------------------------------------------------
-      // fOffsetY
-      private double fOffsetY;
+      // fEndHeight
+      private double fEndHeight;
       // --------------------------------------------------------------
-      public double OffsetY
-      { get { return fOffsetY; } set { fOffsetY = value; } }
+      public double EndHeight
+      { get { return fEndHeight; } set { fEndHeight = value; } }
 
       // --------------------------------------------------------------
       // OnUpdate
       protected
       override void OnUpdate( SpriteTimeEventArgs e )
       {
-         // Progress fraction from 0 at StartTime to 1 at the end; with a zero or negative Duration
-         // it stays 1, so the sprite jumps straight to the final offset and no division by zero
-         // occurs.
          double q = 1.0;
          if ( Duration > 0 )
          {
-            // Example: StartTime 100, Duration 50, e.Time 125 gives q = 0.5. The long difference
-            // is cast to double first so the division is not integer division.
+            // Fraction of Duration elapsed since StartTime; it is 1 when Duration is not positive,
+            // so the end height is applied at once.
             q = (double)( e.Time - StartTime ) / Duration;
          }
-         // Y is always recomputed from the captured StartY rather than added to the current Y, so
-         // repeated updates never accumulate drift.
-         Sprite.Y = StartY + q * OffsetY;
+         double d_height = fEndHeight - fStartHeight;
+         Sprite.Height = fStartHeight + q * d_height;
          base.OnUpdate( e );
       }
 
@@ -48,11 +42,27 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       protected
       override void OnUnmutedStart( SpriteTimeEventArgs e )
       {
-         if ( Sprite != null )
+         if ( StartFromCurrent )
          {
-            // StartY is captured when the event actually starts playing, not when it is created;
-            // if Sprite is null the previous StartY stays in place.
-            this.fStartY = Sprite.Y;
+            // The current height is used only with StartFromCurrent; otherwise the preset
+            // StartHeight applies.
+            fStartHeight = Sprite.Height;
+            if ( StartMutePeriod > 0 )
+            {
+               // A muted start means part of the span has already passed; only EndTime -
+               // UnmutedStartTime remains to play.
+               long timePeriod = EndTime - UnmutedStartTime;
+               if ( timePeriod > 0 )
+               {
+                  double d_height = fEndHeight - fStartHeight;
+                  // Back-extrapolate the start so that the full-Duration interpolation hits the
+                  // current height now. Example: Duration 80, 40 remaining, height 10, end 30:
+                  // delta 20 * 2 = 40, start = -10.
+                  double q = (double)Duration / timePeriod;
+                  d_height *= q;
+                  fStartHeight = fEndHeight - d_height;
+               }
+            }
          }
          base.OnUnmutedStart( e );
       }
@@ -66,15 +76,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 
       // ==============================================================
       // MetaClass
-      [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
       public new class MetaClass
-      : SpriteEvent.MetaClass
+      : FromCurrentStateSpriteEvent.MetaClass
       {
          // -----------------------------------------------------------
          // Create singleton instance.
          internal static readonly MetaClass instance = new MetaClass();
          public static MetaClass Instance
-         { get { return ChangeSpriteRelativeYEvent.MetaClass.instance; } }
+         { get { return ChangeSpriteHeightEvent.MetaClass.instance; } }
 
          // -----------------------------------------------------------
          // ctor is internal, so no one else can create this class.
@@ -86,14 +95,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // ActualType
          public override Type ActualType
          {
-            get { return typeof( ChangeSpriteRelativeYEvent ); }
+            get { return typeof( ChangeSpriteHeightEvent ); }
          }
 
          // -----------------------------------------------------------
          // new
          public override object @new()
          {
-            return new ChangeSpriteRelativeYEvent();
+            return new ChangeSpriteHeightEvent();
          }
       }
    }

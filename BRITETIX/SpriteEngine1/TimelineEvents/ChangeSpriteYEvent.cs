@@ -36,14 +36,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 
 		protected override void OnUpdate(SpriteTimeEventArgs e)
 		{
-			double num = 1.0;
+			double Fraction = 1.0;
 			// With a zero or negative Duration the fraction is 1, so Y jumps to EndY.
 			if (this.Duration > 0L)
 			{
-				num = (double)(e.Time - StartTime) / (double)Duration;
+				Fraction = (double)(e.Time - StartTime) / (double)Duration;
 			}
-			double num2 = this.fEndY - this.fStartY;
-			this.Sprite.Y = this.fStartY + num * num2;
+			double DistanceY = this.fEndY - this.fStartY;
+			this.Sprite.Y = this.fStartY + Fraction * DistanceY;
 			base.OnUpdate(e);
 		}
 
@@ -56,15 +56,15 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 				this.fStartY = this.Sprite.Y;
 				if (StartMutePeriod > 0L)
 				{
-					long num = EndTime - UnmutedStartTime;
+					long RemainingTime = EndTime - UnmutedStartTime;
 					// The adjustment is skipped when no time remains before EndTime, which avoids
 					// dividing by zero.
-					if (num > 0L)
+					if (RemainingTime > 0L)
 					{
-						double num2 = (double)Duration / (double)num;
-						double num3 = this.fEndY - this.fStartY;
-						num3 *= num2;
-						this.fStartY = this.fEndY - num3;
+						double Stretch = (double)Duration / (double)RemainingTime;
+						double DistanceY = this.fEndY - this.fStartY;
+						DistanceY *= Stretch;
+						this.fStartY = this.fEndY - DistanceY;
 					}
 				}
 			}

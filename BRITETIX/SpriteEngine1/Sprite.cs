@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 namespace BRITETIX.SpriteEngine1;
 
 /// <summary>Sprites are drawing objects that exist in SpriteSpaces.</summary>
-[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 public abstract class Sprite : ColorControlSpriteContainer
 {
 	private double fHeight;
@@ -859,7 +858,6 @@ public abstract class Sprite : ColorControlSpriteContainer
 		return Sprite.MetaClass.instance;
 	}
 
-	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 	public new class MetaClass : ColorControlSpriteContainer.MetaClass
 	{
 		protected internal MetaClass() : base() {}

@@ -1,19 +1,35 @@
 namespace BRITETIX.SpriteEngine1.TimelineEvents
 {
    using System;
-   using System.Runtime.InteropServices;
 
    // ===================================================================
-   [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
-   public class ChangeSpriteHeightScaleEvent
+   /// <summary>
+   /// An event for Timeline that makes the sprite grow or shrink by 
+   /// changing both WidthScale and HeightScale values of the sprite.
+   /// </summary>
+   public class ChangeSpriteWidthAndHeightScaleEvent
    : FromCurrentStateSpriteEvent
    {
+      // --------------------------------------------------------------
+      // fStartWidthScale
+      private double fStartWidthScale;
+      // --------------------------------------------------------------
+      public double StartWidthScale
+      { get { return fStartWidthScale; } set { fStartWidthScale = value; } }
+
       // --------------------------------------------------------------
       // fStartHeightScale
       private double fStartHeightScale;
       // --------------------------------------------------------------
       public double StartHeightScale
       { get { return fStartHeightScale; } set { fStartHeightScale = value; } }
+
+      // --------------------------------------------------------------
+      // fEndWidthScale
+      private double fEndWidthScale;
+      // --------------------------------------------------------------
+      public double EndWidthScale
+      { get { return fEndWidthScale; } set { fEndWidthScale = value; } }
 
       // --------------------------------------------------------------
       // fEndHeightScale
@@ -30,11 +46,15 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          double q = 1.0;
          if ( Duration > 0 )
          {
-            // Fraction of Duration elapsed; q stays 1 for a non-positive Duration, which applies
-            // the end HeightScale at once.
+            // q is 0 at StartTime and 1 at the end; when Duration is not positive, q stays 1 and
+            // the end scales are set immediately.
             q = (double)( e.Time - StartTime ) / Duration;
          }
+         double d_width = fEndWidthScale - fStartWidthScale;
          double d_height = fEndHeightScale - fStartHeightScale;
+         // Both scales use the same q so the sprite grows or shrinks uniformly in time, even when
+         // the two deltas differ.
+         Sprite.WidthScale = fStartWidthScale + q * d_width;
          Sprite.HeightScale = fStartHeightScale + q * d_height;
          base.OnUpdate( e );
       }
@@ -46,23 +66,31 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       {
          if ( StartFromCurrent )
          {
-            // The current HeightScale is taken as the start only under StartFromCurrent.
+            // The scales are read from the sprite only when StartFromCurrent is set; otherwise the
+            // configured start scales apply.
+            fStartWidthScale = Sprite.WidthScale;
             fStartHeightScale = Sprite.HeightScale;
             if ( StartMutePeriod > 0 )
             {
-               // After a muted start, only EndTime - UnmutedStartTime of the span is left.
+               // With a muted start, only EndTime - UnmutedStartTime remains; the adjustment below
+               // is skipped when that is not positive.
                long timePeriod = EndTime - UnmutedStartTime;
                if ( timePeriod > 0 )
                {
+                  double d_width = fEndWidthScale - fStartWidthScale;
                   double d_height = fEndHeightScale - fStartHeightScale;
-                  // Example: Duration 40, 10 remaining, scale 2, end 1: delta -1 * 4 = -4, start =
-                  // 5, giving 2 at the unmuted point.
+                  // Stretch each remaining delta by Duration/remaining so the linear path over
+                  // Duration passes through the current scale. Example: Duration 60, 30 remaining,
+                  // scale 1.5, end 2: delta 0.5 * 2 = 1, start = 1.
                   double q = (double)Duration / timePeriod;
+                  d_width *= q;
+                  fStartWidthScale = fEndWidthScale - d_width;
                   d_height *= q;
                   fStartHeightScale = fEndHeightScale - d_height;
                }
             }
          }
+
          base.OnUnmutedStart( e );
       }
 
@@ -75,7 +103,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 
       // ==============================================================
       // MetaClass
-      [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
       public new class MetaClass
       : FromCurrentStateSpriteEvent.MetaClass
       {
@@ -83,7 +110,7 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // Create singleton instance.
          internal static readonly MetaClass instance = new MetaClass();
          public static MetaClass Instance
-         { get { return ChangeSpriteHeightScaleEvent.MetaClass.instance; } }
+         { get { return ChangeSpriteWidthAndHeightScaleEvent.MetaClass.instance; } }
 
          // -----------------------------------------------------------
          // ctor is internal, so no one else can create this class.
@@ -95,14 +122,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // ActualType
          public override Type ActualType
          {
-            get { return typeof( ChangeSpriteHeightScaleEvent ); }
+            get { return typeof( ChangeSpriteWidthAndHeightScaleEvent ); }
          }
 
          // -----------------------------------------------------------
          // new
          public override object @new()
          {
-            return new ChangeSpriteHeightScaleEvent();
+            return new ChangeSpriteWidthAndHeightScaleEvent();
          }
       }
    }

@@ -9,7 +9,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents {
 	/// Timeline event spanning StartTime to EndTime. Mute periods cut time off either end, and
 	/// handlers see the unmuted window between them. Events can chain through NextEvent.
 	/// </summary>
-	[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 	public class SpriteEngineEvent {
 	// Fields
 		private SpriteEngineEvent fParallelEvent;
@@ -282,7 +281,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents {
 			}
 		}
 
-			[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 			public class MetaClass{
 				protected internal MetaClass(){}
 				public static MetaClass Instance {
@@ -307,7 +305,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents {
 	using System.Windows.Forms;
 	using System.Xml.Serialization;
 	using BRITETIX.SpriteEngine1;
-	[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 	public class SpriteEvent : SpriteEngineEvent {
 	// Fields
 		private Sprite fSprite;
@@ -324,7 +321,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents {
 		public override SpriteEngineEvent.MetaClass GetMetaClass() {
 			return SpriteEvent.MetaClass.instance;
 		}
-			[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 			public new class MetaClass: SpriteEngineEvent.MetaClass {
 				protected internal MetaClass():base(){}
 				public static new MetaClass Instance {
@@ -356,7 +352,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents {
 	/// <summary>
 	/// Event whose OneTimeEvent is always true. Setting that property is ignored.
 	/// </summary>
-	[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 	public class OneTimeSpriteEvent : SpriteEvent {
 	// Methods
 		protected override Boolean GetOneTimeEvent() { 
@@ -365,7 +360,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents {
 		public override SpriteEngineEvent.MetaClass GetMetaClass() {
 			return OneTimeSpriteEvent.MetaClass.instance;
 		}
-			[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 			public new class MetaClass: SpriteEvent.MetaClass {
 				protected internal MetaClass():base(){}
 				public static new MetaClass Instance {
@@ -392,7 +386,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents {
 	/// Event that can take its starting state from the sprite when its unmuted part begins
 	/// (StartFromCurrent), instead of the start values it was given. It supports muting.
 	/// </summary>
-	[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 	public class FromCurrentStateSpriteEvent : SpriteEvent {
 	// Fields
 		private Boolean fStartFromCurrent;
@@ -408,7 +401,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents {
 		public override SpriteEngineEvent.MetaClass GetMetaClass() {
 			return FromCurrentStateSpriteEvent.MetaClass.instance;
 		}
-			[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 			public new class MetaClass: SpriteEvent.MetaClass {
 				protected internal MetaClass():base(){}
 				public static new MetaClass Instance {
@@ -435,14 +427,12 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents {
 	/// Event whose Continuous is always true, so the timeline never ends it by itself. Setting
 	/// that property is ignored.
 	/// </summary>
-	[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 	public class ContinuousSpriteEvent : SpriteEvent {
 	// Methods
 		protected override void SetContinuous(Boolean value) {}
 		public override SpriteEngineEvent.MetaClass GetMetaClass() {
 			return ContinuousSpriteEvent.MetaClass.instance;
 		}
-			[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 			public new class MetaClass: SpriteEvent.MetaClass {
 				protected internal MetaClass():base(){}
 				public static new MetaClass Instance {

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using BRITETIX.GenericTypes;
 using BRITETIX.SpriteEngine1.TimelineEvents;
 
 namespace BRITETIX.SpriteEngine1
 {
-  [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class Timeline
   {
     private OrderedList<SpriteEngineEvent> fEvents;

@@ -1,39 +1,43 @@
 namespace BRITETIX.SpriteEngine1.TimelineEvents
 {
    using System;
-   using System.Runtime.InteropServices;
 
    // ===================================================================
-   [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
-   public class ChangeSpriteRotationAngleEvent
-   : FromCurrentStateSpriteEvent
+   public class ChangeSpriteRelativeYEvent
+   : SpriteEvent
    {
       // --------------------------------------------------------------
-      // fStartRotationAngle
-      private double fStartRotationAngle;
+      // fStartY
+      private double fStartY;
       // --------------------------------------------------------------
-      public double StartRotationAngle
-      { get { return fStartRotationAngle; } set { fStartRotationAngle = value; } }
+      public double StartY
+      { get { return fStartY; } }
 
       // --------------------------------------------------------------
-      // fEndRotationAngle
-      private double fEndRotationAngle;
+      // fOffsetY
+      private double fOffsetY;
       // --------------------------------------------------------------
-      public double EndRotationAngle
-      { get { return fEndRotationAngle; } set { fEndRotationAngle = value; } }
+      public double OffsetY
+      { get { return fOffsetY; } set { fOffsetY = value; } }
 
       // --------------------------------------------------------------
       // OnUpdate
       protected
       override void OnUpdate( SpriteTimeEventArgs e )
       {
+         // Progress fraction from 0 at StartTime to 1 at the end; with a zero or negative Duration
+         // it stays 1, so the sprite jumps straight to the final offset and no division by zero
+         // occurs.
          double q = 1.0;
          if ( Duration > 0 )
          {
+            // Example: StartTime 100, Duration 50, e.Time 125 gives q = 0.5. The long difference
+            // is cast to double first so the division is not integer division.
             q = (double)( e.Time - StartTime ) / Duration;
          }
-         double d_angle = fEndRotationAngle - fStartRotationAngle;
-         Sprite.RotationAngle = fStartRotationAngle + q * d_angle;
+         // Y is always recomputed from the captured StartY rather than added to the current Y, so
+         // repeated updates never accumulate drift.
+         Sprite.Y = StartY + q * OffsetY;
          base.OnUpdate( e );
       }
 
@@ -42,20 +46,11 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       protected
       override void OnUnmutedStart( SpriteTimeEventArgs e )
       {
-         if ( StartFromCurrent )
+         if ( Sprite != null )
          {
-            fStartRotationAngle = Sprite.RotationAngle;
-            if ( StartMutePeriod > 0 )
-            {
-               long timePeriod = EndTime - UnmutedStartTime;
-               if ( timePeriod > 0 )
-               {
-                  double d_angle = fEndRotationAngle - fStartRotationAngle;
-                  double q = (double)Duration / timePeriod;
-                  d_angle *= q;
-                  fStartRotationAngle = fEndRotationAngle - d_angle;
-               }
-            }
+            // StartY is captured when the event actually starts playing, not when it is created;
+            // if Sprite is null the previous StartY stays in place.
+            this.fStartY = Sprite.Y;
          }
          base.OnUnmutedStart( e );
       }
@@ -69,15 +64,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 
       // ==============================================================
       // MetaClass
-      [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
       public new class MetaClass
-      : FromCurrentStateSpriteEvent.MetaClass
+      : SpriteEvent.MetaClass
       {
          // -----------------------------------------------------------
          // Create singleton instance.
          internal static readonly MetaClass instance = new MetaClass();
          public static MetaClass Instance
-         { get { return ChangeSpriteRotationAngleEvent.MetaClass.instance; } }
+         { get { return ChangeSpriteRelativeYEvent.MetaClass.instance; } }
 
          // -----------------------------------------------------------
          // ctor is internal, so no one else can create this class.
@@ -89,14 +83,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // ActualType
          public override Type ActualType
          {
-            get { return typeof( ChangeSpriteRotationAngleEvent ); }
+            get { return typeof( ChangeSpriteRelativeYEvent ); }
          }
 
          // -----------------------------------------------------------
          // new
          public override object @new()
          {
-            return new ChangeSpriteRotationAngleEvent();
+            return new ChangeSpriteRelativeYEvent();
          }
       }
    }

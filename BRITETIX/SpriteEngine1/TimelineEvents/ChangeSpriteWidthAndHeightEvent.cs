@@ -1,11 +1,9 @@
 namespace BRITETIX.SpriteEngine1.TimelineEvents
 {
    using System;
-   using System.Runtime.InteropServices;
 
    // ===================================================================
-   [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
-   public class ChangeSpriteWidthEvent
+   public class ChangeSpriteWidthAndHeightEvent
    : FromCurrentStateSpriteEvent
    {
       // --------------------------------------------------------------
@@ -16,11 +14,25 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       { get { return fStartWidth; } set { fStartWidth = value; } }
 
       // --------------------------------------------------------------
+      // fStartHeight
+      private double fStartHeight;
+      // --------------------------------------------------------------
+      public double StartHeight
+      { get { return fStartHeight; } set { fStartHeight = value; } }
+
+      // --------------------------------------------------------------
       // fEndWidth
       private double fEndWidth;
       // --------------------------------------------------------------
       public double EndWidth
       { get { return fEndWidth; } set { fEndWidth = value; } }
+
+      // --------------------------------------------------------------
+      // fEndHeight
+      private double fEndHeight;
+      // --------------------------------------------------------------
+      public double EndHeight
+      { get { return fEndHeight; } set { fEndHeight = value; } }
 
       // --------------------------------------------------------------
       // OnUpdate
@@ -30,12 +42,15 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          double q = 1.0;
          if ( Duration > 0 )
          {
-            // Cast before dividing to avoid integer division; q = 1 when Duration is not positive,
-            // so the end width is applied immediately.
+            // Example: Duration 200, e.Time - StartTime = 50 gives q = 0.25; with Duration 0 or
+            // less, q stays 1 and the end size is applied at once.
             q = (double)( e.Time - StartTime ) / Duration;
          }
          double d_width = fEndWidth - fStartWidth;
+         double d_height = fEndHeight - fStartHeight;
+         // Both axes share one q, so width and height reach their end values together.
          Sprite.Width = fStartWidth + q * d_width;
+         Sprite.Height = fStartHeight + q * d_height;
          base.OnUpdate( e );
       }
 
@@ -46,22 +61,28 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       {
          if ( StartFromCurrent )
          {
-            // The current width is used as the start only with StartFromCurrent; otherwise the
-            // stored StartWidth stays.
+            // The start size comes from the sprite only when StartFromCurrent is set; otherwise
+            // the configured StartWidth and StartHeight are used.
             fStartWidth = Sprite.Width;
+            fStartHeight = Sprite.Height;
             if ( StartMutePeriod > 0 )
             {
-               // Only the part of the span after the muted period is left to play; a zero or
-               // negative remainder leaves the captured width unchanged.
+               // When the start was muted, the sprite is picked up partway through and only the
+               // time from UnmutedStartTime to EndTime remains.
                long timePeriod = EndTime - UnmutedStartTime;
                if ( timePeriod > 0 )
                {
                   double d_width = fEndWidth - fStartWidth;
-                  // The delta is scaled by Duration/remaining, giving a virtual start. Example:
-                  // Duration 100, 25 remaining, width 30, end 50: delta 20 * 4 = 80, start = -30.
+                  double d_height = fEndHeight - fStartHeight;
+                  // The remaining change is stretched back to a virtual start so that, along the
+                  // full Duration, the line passes through the current size at the unmuted start.
+                  // Example: Duration 100, 50 remaining, current 20, end 40: delta 20 * 2 = 40,
+                  // start = 0.
                   double q = (double)Duration / timePeriod;
                   d_width *= q;
                   fStartWidth = fEndWidth - d_width;
+                  d_height *= q;
+                  fStartHeight = fEndHeight - d_height;
                }
             }
          }
@@ -77,7 +98,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 
       // ==============================================================
       // MetaClass
-      [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
       public new class MetaClass
       : FromCurrentStateSpriteEvent.MetaClass
       {
@@ -85,7 +105,7 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // Create singleton instance.
          internal static readonly MetaClass instance = new MetaClass();
          public static MetaClass Instance
-         { get { return ChangeSpriteWidthEvent.MetaClass.instance; } }
+         { get { return ChangeSpriteWidthAndHeightEvent.MetaClass.instance; } }
 
          // -----------------------------------------------------------
          // ctor is internal, so no one else can create this class.
@@ -97,14 +117,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // ActualType
          public override Type ActualType
          {
-            get { return typeof( ChangeSpriteWidthEvent ); }
+            get { return typeof( ChangeSpriteWidthAndHeightEvent ); }
          }
 
          // -----------------------------------------------------------
          // new
          public override object @new()
          {
-            return new ChangeSpriteWidthEvent();
+            return new ChangeSpriteWidthAndHeightEvent();
          }
       }
    }

@@ -1,26 +1,24 @@
 namespace BRITETIX.SpriteEngine1.TimelineEvents
 {
    using System;
-   using System.Runtime.InteropServices;
 
    // ===================================================================
-   [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
-   public class ChangeSpriteWidthScaleEvent
+   public class ChangeSpriteHeightScaleEvent
    : FromCurrentStateSpriteEvent
    {
       // --------------------------------------------------------------
-      // fStartWidthScale
-      private double fStartWidthScale;
+      // fStartHeightScale
+      private double fStartHeightScale;
       // --------------------------------------------------------------
-      public double StartWidthScale
-      { get { return fStartWidthScale; } set { fStartWidthScale = value; } }
+      public double StartHeightScale
+      { get { return fStartHeightScale; } set { fStartHeightScale = value; } }
 
       // --------------------------------------------------------------
-      // fEndWidthScale
-      private double fEndWidthScale;
+      // fEndHeightScale
+      private double fEndHeightScale;
       // --------------------------------------------------------------
-      public double EndWidthScale
-      { get { return fEndWidthScale; } set { fEndWidthScale = value; } }
+      public double EndHeightScale
+      { get { return fEndHeightScale; } set { fEndHeightScale = value; } }
 
       // --------------------------------------------------------------
       // OnUpdate
@@ -30,12 +28,12 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          double q = 1.0;
          if ( Duration > 0 )
          {
-            // The elapsed time is cast to double before dividing; q = 1 when Duration is not
-            // positive.
+            // Fraction of Duration elapsed; q stays 1 for a non-positive Duration, which applies
+            // the end HeightScale at once.
             q = (double)( e.Time - StartTime ) / Duration;
          }
-         double d_width = fEndWidthScale - fStartWidthScale;
-         Sprite.WidthScale = fStartWidthScale + q * d_width;
+         double d_height = fEndHeightScale - fStartHeightScale;
+         Sprite.HeightScale = fStartHeightScale + q * d_height;
          base.OnUpdate( e );
       }
 
@@ -46,21 +44,20 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       {
          if ( StartFromCurrent )
          {
-            // The current WidthScale is taken as the start only under StartFromCurrent.
-            fStartWidthScale = Sprite.WidthScale;
+            // The current HeightScale is taken as the start only under StartFromCurrent.
+            fStartHeightScale = Sprite.HeightScale;
             if ( StartMutePeriod > 0 )
             {
-               // Only the time after the muted period remains; the back-extrapolation below needs
-               // a positive remainder.
+               // After a muted start, only EndTime - UnmutedStartTime of the span is left.
                long timePeriod = EndTime - UnmutedStartTime;
                if ( timePeriod > 0 )
                {
-                  double d_width = fEndWidthScale - fStartWidthScale;
-                  // Example: Duration 100, 50 remaining, scale 0.5, end 1: delta 0.5 * 2 = 1,
-                  // start = 0, so the curve passes 0.5 at its midpoint.
+                  double d_height = fEndHeightScale - fStartHeightScale;
+                  // Example: Duration 40, 10 remaining, scale 2, end 1: delta -1 * 4 = -4, start =
+                  // 5, giving 2 at the unmuted point.
                   double q = (double)Duration / timePeriod;
-                  d_width *= q;
-                  fStartWidthScale = fEndWidthScale - d_width;
+                  d_height *= q;
+                  fStartHeightScale = fEndHeightScale - d_height;
                }
             }
          }
@@ -76,7 +73,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 
       // ==============================================================
       // MetaClass
-      [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
       public new class MetaClass
       : FromCurrentStateSpriteEvent.MetaClass
       {
@@ -84,7 +80,7 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // Create singleton instance.
          internal static readonly MetaClass instance = new MetaClass();
          public static MetaClass Instance
-         { get { return ChangeSpriteWidthScaleEvent.MetaClass.instance; } }
+         { get { return ChangeSpriteHeightScaleEvent.MetaClass.instance; } }
 
          // -----------------------------------------------------------
          // ctor is internal, so no one else can create this class.
@@ -96,14 +92,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // ActualType
          public override Type ActualType
          {
-            get { return typeof( ChangeSpriteWidthScaleEvent ); }
+            get { return typeof( ChangeSpriteHeightScaleEvent ); }
          }
 
          // -----------------------------------------------------------
          // new
          public override object @new()
          {
-            return new ChangeSpriteWidthScaleEvent();
+            return new ChangeSpriteHeightScaleEvent();
          }
       }
    }

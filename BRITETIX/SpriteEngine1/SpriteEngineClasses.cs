@@ -4,14 +4,12 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Runtime.InteropServices;
 using BRITETIX.GenericTypes;
 namespace BRITETIX.SpriteEngine1
 {
 //==========================================
 //  SpriteFrameList
 //==========================================
-[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 public class
     SpriteFrameList : DisposingList<SpriteFrame>
 {
@@ -131,7 +129,6 @@ public SpriteFrameList( IEnumerable<SpriteFrame> collection): base( collection )
 //==========================================
 //  SpriteFrame
 //==========================================
-[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 public class
     SpriteFrame : DisposableObject
 {
@@ -280,7 +277,6 @@ public void SetImage( Image i , bool UseACloneNotThisExactInstance )
     }
 }
 
-[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 public class MetaClass 
 {
   protected internal MetaClass(){}
@@ -315,7 +311,6 @@ public string Filename
 //==========================================
 //  SpriteGroup
 //==========================================
-[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 public class
     SpriteGroup : DisposingList<Sprite>
 {
@@ -367,7 +362,6 @@ public SpriteGroup( IEnumerable<Sprite> collection): base( collection )// constr
 //==========================================
 //  SpriteSpace
 //==========================================
-[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 public class
     SpriteSpace : ColorControlSpriteContainer
 {
@@ -388,7 +382,6 @@ public SpriteSpace( SpriteEngine _SpriteEngine ): base()// constructor
 }
 
 #region "Metabehavioral data and operations"
-[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 public class MetaClass: ColorControlSpriteContainer.MetaClass
 {
   protected internal MetaClass(){}
@@ -428,7 +421,6 @@ public string Name{ set{ fk = value; } get{ return  fk ; } }
 //==========================================
 //  TextSprite
 //==========================================
-[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 public class
     TextSprite : Sprite
 {
@@ -451,7 +443,6 @@ protected override void Dispose( bool disposing )
 #endregion
 
 #region "MetaClass support"
-[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 public class MetaClass: Sprite.MetaClass
 {
   protected internal MetaClass(){}
@@ -827,7 +818,6 @@ float TempSize;
 //==========================================
 //  TimelineTimeEventArgs
 //==========================================
-[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 public class
     TimelineTimeEventArgs : EventArgs
 {

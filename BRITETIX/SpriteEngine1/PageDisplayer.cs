@@ -1471,7 +1471,6 @@ namespace BRITETIX.SpriteEngine1
       return PageDisplayer.MetaClass.Instance;
       }
 
-    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
     public class MetaClass 
       {
       protected internal MetaClass()

@@ -64,17 +64,17 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 		{
 			// With a zero or negative Duration the fraction stays 1, so the sprite jumps straight
 			// to the end point and no division by zero occurs.
-			double num = 1.0;
+			double Fraction = 1.0;
 			if (this.Duration > 0L)
 			{
 				// Fraction of elapsed time, e.g. StartTime 100, Duration 200, Time 150 gives 0.25.
 				// Times past the end are not clamped, so the fraction can exceed 1.
-				num = (double)(e.Time - StartTime) / (double)Duration;
+				Fraction = (double)(e.Time - StartTime) / (double)Duration;
 			}
-			double num2 = this.fEndX - this.fStartX;
-			double num3 = this.fEndY - this.fStartY;
-			this.Sprite.X = this.fStartX + num * num2;
-			this.Sprite.Y = this.fStartY + num * num3;
+			double DistanceX = this.fEndX - this.fStartX;
+			double DistanceY = this.fEndY - this.fStartY;
+			this.Sprite.X = this.fStartX + Fraction * DistanceX;
+			this.Sprite.Y = this.fStartY + Fraction * DistanceY;
 			base.OnUpdate(e);
 		}
 
@@ -92,18 +92,18 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 				// gives a factor of 2 and a start of 0. At the halfway point that yields 10.
 				if (StartMutePeriod > 0L)
 				{
-					long num = EndTime - UnmutedStartTime;
+					long RemainingTime = EndTime - UnmutedStartTime;
 					// A zero or negative remaining time would break the ratio, so the start point
 					// is left at the current position.
-					if (num > 0L)
+					if (RemainingTime > 0L)
 					{
-						double num2 = (double)Duration / (double)num;
-						double num3 = this.fEndX - this.fStartX;
-						num3 *= num2;
-						this.fStartX = this.fEndX - num3;
-						double num4 = this.fEndY - this.fStartY;
-						num4 *= num2;
-						this.fStartY = this.fEndY - num4;
+						double Stretch = (double)Duration / (double)RemainingTime;
+						double DistanceX = this.fEndX - this.fStartX;
+						DistanceX *= Stretch;
+						this.fStartX = this.fEndX - DistanceX;
+						double DistanceY = this.fEndY - this.fStartY;
+						DistanceY *= Stretch;
+						this.fStartY = this.fEndY - DistanceY;
 					}
 				}
 			}

@@ -1,26 +1,24 @@
 namespace BRITETIX.SpriteEngine1.TimelineEvents
 {
    using System;
-   using System.Runtime.InteropServices;
 
    // ===================================================================
-   [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
-   public class ChangeSpriteHeightEvent
+   public class ChangeSpriteRotationAngleEvent
    : FromCurrentStateSpriteEvent
    {
       // --------------------------------------------------------------
-      // fStartHeight
-      private double fStartHeight;
+      // fStartRotationAngle
+      private double fStartRotationAngle;
       // --------------------------------------------------------------
-      public double StartHeight
-      { get { return fStartHeight; } set { fStartHeight = value; } }
+      public double StartRotationAngle
+      { get { return fStartRotationAngle; } set { fStartRotationAngle = value; } }
 
       // --------------------------------------------------------------
-      // fEndHeight
-      private double fEndHeight;
+      // fEndRotationAngle
+      private double fEndRotationAngle;
       // --------------------------------------------------------------
-      public double EndHeight
-      { get { return fEndHeight; } set { fEndHeight = value; } }
+      public double EndRotationAngle
+      { get { return fEndRotationAngle; } set { fEndRotationAngle = value; } }
 
       // --------------------------------------------------------------
       // OnUpdate
@@ -30,12 +28,10 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          double q = 1.0;
          if ( Duration > 0 )
          {
-            // Fraction of Duration elapsed since StartTime; it is 1 when Duration is not positive,
-            // so the end height is applied at once.
             q = (double)( e.Time - StartTime ) / Duration;
          }
-         double d_height = fEndHeight - fStartHeight;
-         Sprite.Height = fStartHeight + q * d_height;
+         double d_angle = fEndRotationAngle - fStartRotationAngle;
+         Sprite.RotationAngle = fStartRotationAngle + q * d_angle;
          base.OnUpdate( e );
       }
 
@@ -46,23 +42,16 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       {
          if ( StartFromCurrent )
          {
-            // The current height is used only with StartFromCurrent; otherwise the preset
-            // StartHeight applies.
-            fStartHeight = Sprite.Height;
+            fStartRotationAngle = Sprite.RotationAngle;
             if ( StartMutePeriod > 0 )
             {
-               // A muted start means part of the span has already passed; only EndTime -
-               // UnmutedStartTime remains to play.
                long timePeriod = EndTime - UnmutedStartTime;
                if ( timePeriod > 0 )
                {
-                  double d_height = fEndHeight - fStartHeight;
-                  // Back-extrapolate the start so that the full-Duration interpolation hits the
-                  // current height now. Example: Duration 80, 40 remaining, height 10, end 30:
-                  // delta 20 * 2 = 40, start = -10.
+                  double d_angle = fEndRotationAngle - fStartRotationAngle;
                   double q = (double)Duration / timePeriod;
-                  d_height *= q;
-                  fStartHeight = fEndHeight - d_height;
+                  d_angle *= q;
+                  fStartRotationAngle = fEndRotationAngle - d_angle;
                }
             }
          }
@@ -78,7 +67,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 
       // ==============================================================
       // MetaClass
-      [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
       public new class MetaClass
       : FromCurrentStateSpriteEvent.MetaClass
       {
@@ -86,7 +74,7 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // Create singleton instance.
          internal static readonly MetaClass instance = new MetaClass();
          public static MetaClass Instance
-         { get { return ChangeSpriteHeightEvent.MetaClass.instance; } }
+         { get { return ChangeSpriteRotationAngleEvent.MetaClass.instance; } }
 
          // -----------------------------------------------------------
          // ctor is internal, so no one else can create this class.
@@ -98,14 +86,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // ActualType
          public override Type ActualType
          {
-            get { return typeof( ChangeSpriteHeightEvent ); }
+            get { return typeof( ChangeSpriteRotationAngleEvent ); }
          }
 
          // -----------------------------------------------------------
          // new
          public override object @new()
          {
-            return new ChangeSpriteHeightEvent();
+            return new ChangeSpriteRotationAngleEvent();
          }
       }
    }

@@ -12,7 +12,6 @@ namespace BRITETIX.SpriteEngine1 {
     using BRITETIX.GenericTypes;
     using BRITETIX.WindowsAPI;
     
-    [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
     public class SpriteEngine : Control {
         
         private System.ComponentModel.Container components;

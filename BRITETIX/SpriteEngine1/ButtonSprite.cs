@@ -1,12 +1,9 @@
 using System;
 using System.Drawing;
-using System.Runtime.InteropServices;
 using Color = System.Drawing.Color;
 
 namespace BRITETIX.SpriteEngine1 {
-    [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
     public class ButtonSprite : FrameBasedSpriteBase {
-        [StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
         public class MetaClass : FrameBasedSpriteBase.MetaClass {
             protected internal MetaClass() {}
             public new static ButtonSprite.MetaClass Instance {get {return instance;}}

@@ -1,15 +1,9 @@
 namespace BRITETIX.SpriteEngine1.TimelineEvents
 {
    using System;
-   using System.Runtime.InteropServices;
 
    // ===================================================================
-   /// <summary>
-   /// An event for Timeline that makes the sprite grow or shrink by 
-   /// changing both WidthScale and HeightScale values of the sprite.
-   /// </summary>
-   [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
-   public class ChangeSpriteWidthAndHeightScaleEvent
+   public class ChangeSpriteWidthScaleEvent
    : FromCurrentStateSpriteEvent
    {
       // --------------------------------------------------------------
@@ -20,25 +14,11 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       { get { return fStartWidthScale; } set { fStartWidthScale = value; } }
 
       // --------------------------------------------------------------
-      // fStartHeightScale
-      private double fStartHeightScale;
-      // --------------------------------------------------------------
-      public double StartHeightScale
-      { get { return fStartHeightScale; } set { fStartHeightScale = value; } }
-
-      // --------------------------------------------------------------
       // fEndWidthScale
       private double fEndWidthScale;
       // --------------------------------------------------------------
       public double EndWidthScale
       { get { return fEndWidthScale; } set { fEndWidthScale = value; } }
-
-      // --------------------------------------------------------------
-      // fEndHeightScale
-      private double fEndHeightScale;
-      // --------------------------------------------------------------
-      public double EndHeightScale
-      { get { return fEndHeightScale; } set { fEndHeightScale = value; } }
 
       // --------------------------------------------------------------
       // OnUpdate
@@ -48,16 +28,12 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          double q = 1.0;
          if ( Duration > 0 )
          {
-            // q is 0 at StartTime and 1 at the end; when Duration is not positive, q stays 1 and
-            // the end scales are set immediately.
+            // The elapsed time is cast to double before dividing; q = 1 when Duration is not
+            // positive.
             q = (double)( e.Time - StartTime ) / Duration;
          }
          double d_width = fEndWidthScale - fStartWidthScale;
-         double d_height = fEndHeightScale - fStartHeightScale;
-         // Both scales use the same q so the sprite grows or shrinks uniformly in time, even when
-         // the two deltas differ.
          Sprite.WidthScale = fStartWidthScale + q * d_width;
-         Sprite.HeightScale = fStartHeightScale + q * d_height;
          base.OnUpdate( e );
       }
 
@@ -68,31 +44,24 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       {
          if ( StartFromCurrent )
          {
-            // The scales are read from the sprite only when StartFromCurrent is set; otherwise the
-            // configured start scales apply.
+            // The current WidthScale is taken as the start only under StartFromCurrent.
             fStartWidthScale = Sprite.WidthScale;
-            fStartHeightScale = Sprite.HeightScale;
             if ( StartMutePeriod > 0 )
             {
-               // With a muted start, only EndTime - UnmutedStartTime remains; the adjustment below
-               // is skipped when that is not positive.
+               // Only the time after the muted period remains; the back-extrapolation below needs
+               // a positive remainder.
                long timePeriod = EndTime - UnmutedStartTime;
                if ( timePeriod > 0 )
                {
                   double d_width = fEndWidthScale - fStartWidthScale;
-                  double d_height = fEndHeightScale - fStartHeightScale;
-                  // Stretch each remaining delta by Duration/remaining so the linear path over
-                  // Duration passes through the current scale. Example: Duration 60, 30 remaining,
-                  // scale 1.5, end 2: delta 0.5 * 2 = 1, start = 1.
+                  // Example: Duration 100, 50 remaining, scale 0.5, end 1: delta 0.5 * 2 = 1,
+                  // start = 0, so the curve passes 0.5 at its midpoint.
                   double q = (double)Duration / timePeriod;
                   d_width *= q;
                   fStartWidthScale = fEndWidthScale - d_width;
-                  d_height *= q;
-                  fStartHeightScale = fEndHeightScale - d_height;
                }
             }
          }
-
          base.OnUnmutedStart( e );
       }
 
@@ -105,7 +74,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 
       // ==============================================================
       // MetaClass
-      [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
       public new class MetaClass
       : FromCurrentStateSpriteEvent.MetaClass
       {
@@ -113,7 +81,7 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // Create singleton instance.
          internal static readonly MetaClass instance = new MetaClass();
          public static MetaClass Instance
-         { get { return ChangeSpriteWidthAndHeightScaleEvent.MetaClass.instance; } }
+         { get { return ChangeSpriteWidthScaleEvent.MetaClass.instance; } }
 
          // -----------------------------------------------------------
          // ctor is internal, so no one else can create this class.
@@ -125,14 +93,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // ActualType
          public override Type ActualType
          {
-            get { return typeof( ChangeSpriteWidthAndHeightScaleEvent ); }
+            get { return typeof( ChangeSpriteWidthScaleEvent ); }
          }
 
          // -----------------------------------------------------------
          // new
          public override object @new()
          {
-            return new ChangeSpriteWidthAndHeightScaleEvent();
+            return new ChangeSpriteWidthScaleEvent();
          }
       }
    }

@@ -2,11 +2,9 @@ namespace BRITETIX.SpriteEngine1
 {
    using System;
    using System.Drawing.Imaging;
-   using System.Runtime.InteropServices;
    using System.Drawing;
 
    // ===================================================================
-   [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
    public class FrameTransition
    {
       // --------------------------------------------------------------
@@ -49,7 +47,6 @@ namespace BRITETIX.SpriteEngine1
 
       // ==============================================================
       // MetaClass
-      [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
       public class MetaClass
       {
          // -----------------------------------------------------------

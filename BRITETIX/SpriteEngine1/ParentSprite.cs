@@ -42,7 +42,6 @@ namespace BRITETIX.SpriteEngine1
       return ParentSprite.MetaClass.Instance;
       }
 
-    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
     public new class MetaClass : BRITETIX.SpriteEngine1.Sprite.MetaClass
       {
       protected internal MetaClass()

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
-[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 public abstract class SpriteContainer : DisposableObject
 {
   private List<Sprite> SpriteList;

@@ -32,13 +32,13 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 
 		protected override void OnUpdate(SpriteTimeEventArgs e)
 		{
-			double num = 1.0;
+			double Fraction = 1.0;
 			// With a zero or negative Duration the whole offset is applied immediately.
 			if (this.Duration > 0L)
 			{
-				num = (double)(e.Time - StartTime) / (double)Duration;
+				Fraction = (double)(e.Time - StartTime) / (double)Duration;
 			}
-			this.Sprite.X = this.StartX + num * this.fOffsetX;
+			this.Sprite.X = this.StartX + Fraction * this.fOffsetX;
 			base.OnUpdate(e);
 		}
 

@@ -1,9 +1,7 @@
 namespace BRITETIX.SpriteEngine1;
 
 using System;
-using System.Runtime.InteropServices;
 
-[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 public class ColorControlSpriteContainer : SpriteContainer
 {
   private bool fInfluencedByParentColorControls;
@@ -117,7 +115,6 @@ public class ColorControlSpriteContainer : SpriteContainer
     return MetaClass.instance;
   }
 
-  [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public class MetaClass
   {
     public static MetaClass Instance => instance;

@@ -8,7 +8,6 @@ namespace BRITETIX.SpriteEngine1 {
 	/// <summary>
 	/// Base for sprites whose shown frame is driven by a timeline.
 	/// </summary>
-	[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 	public class AnimatedSpriteBase : FrameBasedSpriteBase {
 		private Boolean fProtectedAnimating;
 		/// <summary>
@@ -97,7 +96,6 @@ namespace BRITETIX.SpriteEngine1 {
 			/// Overrides every factory overload, so instances created through the metaclass are
 			/// always this type.
 			/// </summary>
-			[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
                         public new class MetaClass : FrameBasedSpriteBase.MetaClass {
 				protected internal MetaClass() : base() {}
 			  public new static AnimatedSpriteBase.MetaClass Instance {

@@ -55,16 +55,16 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 
 		protected override void OnUpdate(SpriteTimeEventArgs e)
 		{
-			double num = 1.0;
+			double Fraction = 1.0;
 			// With a zero or negative Duration the full offset is applied at once.
 			if (this.Duration > 0L)
 			{
-				num = (double)(e.Time - StartTime) / (double)Duration;
+				Fraction = (double)(e.Time - StartTime) / (double)Duration;
 			}
 			// Offsets are added to the captured start, so the result is a position relative to the
 			// start, not an accumulation. Example: start 5, offset 10, fraction 0.5 gives 10.
-			this.Sprite.X = this.StartX + num * this.fOffsetX;
-			this.Sprite.Y = this.StartY + num * this.fOffsetY;
+			this.Sprite.X = this.StartX + Fraction * this.fOffsetX;
+			this.Sprite.Y = this.StartY + Fraction * this.fOffsetY;
 			base.OnUpdate(e);
 		}
 

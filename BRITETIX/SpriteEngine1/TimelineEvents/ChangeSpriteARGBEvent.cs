@@ -1,10 +1,8 @@
 namespace BRITETIX.SpriteEngine1.TimelineEvents
 {
    using System;
-   using System.Runtime.InteropServices;
 
    // ===================================================================
-   [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
    public class ChangeSpriteARGBEvent
    : FromCurrentStateSpriteEvent
    {
@@ -270,7 +268,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 
       // ==============================================================
       // MetaClass
-      [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
       public new class MetaClass
       : FromCurrentStateSpriteEvent.MetaClass
       {

@@ -1,11 +1,9 @@
 namespace BRITETIX.SpriteEngine1.TimelineEvents
 {
    using System;
-   using System.Runtime.InteropServices;
 
    // ===================================================================
-   [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
-   public class ChangeSpriteWidthAndHeightEvent
+   public class ChangeSpriteWidthEvent
    : FromCurrentStateSpriteEvent
    {
       // --------------------------------------------------------------
@@ -16,25 +14,11 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       { get { return fStartWidth; } set { fStartWidth = value; } }
 
       // --------------------------------------------------------------
-      // fStartHeight
-      private double fStartHeight;
-      // --------------------------------------------------------------
-      public double StartHeight
-      { get { return fStartHeight; } set { fStartHeight = value; } }
-
-      // --------------------------------------------------------------
       // fEndWidth
       private double fEndWidth;
       // --------------------------------------------------------------
       public double EndWidth
       { get { return fEndWidth; } set { fEndWidth = value; } }
-
-      // --------------------------------------------------------------
-      // fEndHeight
-      private double fEndHeight;
-      // --------------------------------------------------------------
-      public double EndHeight
-      { get { return fEndHeight; } set { fEndHeight = value; } }
 
       // --------------------------------------------------------------
       // OnUpdate
@@ -44,15 +28,12 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          double q = 1.0;
          if ( Duration > 0 )
          {
-            // Example: Duration 200, e.Time - StartTime = 50 gives q = 0.25; with Duration 0 or
-            // less, q stays 1 and the end size is applied at once.
+            // Cast before dividing to avoid integer division; q = 1 when Duration is not positive,
+            // so the end width is applied immediately.
             q = (double)( e.Time - StartTime ) / Duration;
          }
          double d_width = fEndWidth - fStartWidth;
-         double d_height = fEndHeight - fStartHeight;
-         // Both axes share one q, so width and height reach their end values together.
          Sprite.Width = fStartWidth + q * d_width;
-         Sprite.Height = fStartHeight + q * d_height;
          base.OnUpdate( e );
       }
 
@@ -63,28 +44,22 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       {
          if ( StartFromCurrent )
          {
-            // The start size comes from the sprite only when StartFromCurrent is set; otherwise
-            // the configured StartWidth and StartHeight are used.
+            // The current width is used as the start only with StartFromCurrent; otherwise the
+            // stored StartWidth stays.
             fStartWidth = Sprite.Width;
-            fStartHeight = Sprite.Height;
             if ( StartMutePeriod > 0 )
             {
-               // When the start was muted, the sprite is picked up partway through and only the
-               // time from UnmutedStartTime to EndTime remains.
+               // Only the part of the span after the muted period is left to play; a zero or
+               // negative remainder leaves the captured width unchanged.
                long timePeriod = EndTime - UnmutedStartTime;
                if ( timePeriod > 0 )
                {
                   double d_width = fEndWidth - fStartWidth;
-                  double d_height = fEndHeight - fStartHeight;
-                  // The remaining change is stretched back to a virtual start so that, along the
-                  // full Duration, the line passes through the current size at the unmuted start.
-                  // Example: Duration 100, 50 remaining, current 20, end 40: delta 20 * 2 = 40,
-                  // start = 0.
+                  // The delta is scaled by Duration/remaining, giving a virtual start. Example:
+                  // Duration 100, 25 remaining, width 30, end 50: delta 20 * 4 = 80, start = -30.
                   double q = (double)Duration / timePeriod;
                   d_width *= q;
                   fStartWidth = fEndWidth - d_width;
-                  d_height *= q;
-                  fStartHeight = fEndHeight - d_height;
                }
             }
          }
@@ -100,7 +75,6 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 
       // ==============================================================
       // MetaClass
-      [StructLayout( LayoutKind.Auto, CharSet = CharSet.Auto )]
       public new class MetaClass
       : FromCurrentStateSpriteEvent.MetaClass
       {
@@ -108,7 +82,7 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // Create singleton instance.
          internal static readonly MetaClass instance = new MetaClass();
          public static MetaClass Instance
-         { get { return ChangeSpriteWidthAndHeightEvent.MetaClass.instance; } }
+         { get { return ChangeSpriteWidthEvent.MetaClass.instance; } }
 
          // -----------------------------------------------------------
          // ctor is internal, so no one else can create this class.
@@ -120,14 +94,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // ActualType
          public override Type ActualType
          {
-            get { return typeof( ChangeSpriteWidthAndHeightEvent ); }
+            get { return typeof( ChangeSpriteWidthEvent ); }
          }
 
          // -----------------------------------------------------------
          // new
          public override object @new()
          {
-            return new ChangeSpriteWidthAndHeightEvent();
+            return new ChangeSpriteWidthEvent();
          }
       }
    }

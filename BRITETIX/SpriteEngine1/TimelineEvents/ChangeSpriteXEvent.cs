@@ -36,14 +36,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 
 		protected override void OnUpdate(SpriteTimeEventArgs e)
 		{
-			double num = 1.0;
+			double Fraction = 1.0;
 			// With a zero or negative Duration the fraction is 1, so X jumps to EndX.
 			if (Duration > 0L)
 			{
-				num = (double)(e.Time - StartTime) / (double)Duration;
+				Fraction = (double)(e.Time - StartTime) / (double)Duration;
 			}
-			double num2 = this.fEndX - this.fStartX;
-			this.Sprite.X = this.fStartX + num * num2;
+			double DistanceX = this.fEndX - this.fStartX;
+			this.Sprite.X = this.fStartX + Fraction * DistanceX;
 			base.OnUpdate(e);
 		}
 
@@ -56,15 +56,15 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 				this.fStartX = this.Sprite.X;
 				if (StartMutePeriod > 0L)
 				{
-					long num = EndTime - UnmutedStartTime;
+					long RemainingTime = EndTime - UnmutedStartTime;
 					// The adjustment is skipped when no time remains before EndTime, which avoids
 					// dividing by zero.
-					if (num > 0L)
+					if (RemainingTime > 0L)
 					{
-						double num2 = (double)Duration / (double)num;
-						double num3 = this.fEndX - this.fStartX;
-						num3 *= num2;
-						this.fStartX = this.fEndX - num3;
+						double Stretch = (double)Duration / (double)RemainingTime;
+						double DistanceX = this.fEndX - this.fStartX;
+						DistanceX *= Stretch;
+						this.fStartX = this.fEndX - DistanceX;
 					}
 				}
 			}

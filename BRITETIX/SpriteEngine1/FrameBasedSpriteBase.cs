@@ -10,7 +10,6 @@ namespace BRITETIX.SpriteEngine1 {
 	/// Sprite that shows one of two frames, or blends them through a transition. Each frame comes
 	/// either from its own slot or, when a frame set is assigned, from an index into that set.
 	/// </summary>
-	[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 	public class FrameBasedSpriteBase : Sprite {
 		// Images/Frames
 		private FrameSet fProtectedFrameSet;
@@ -305,7 +304,6 @@ namespace BRITETIX.SpriteEngine1 {
 			/// <summary>
 			/// Singleton factory that creates this sprite type through its overloads.
 			/// </summary>
-			[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
                         public new class MetaClass : Sprite.MetaClass {
 				protected internal MetaClass() : base() {
 				}

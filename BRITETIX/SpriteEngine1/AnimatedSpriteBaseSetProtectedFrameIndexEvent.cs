@@ -9,7 +9,6 @@ namespace BRITETIX.SpriteEngine1 {
 	/// <summary>
 	/// One-time event that assigns NewFrameIndex to an animated sprite when it updates.
 	/// </summary>
-	[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 	public class AnimatedSpriteBaseSetProtectedFrameIndexEvent : OneTimeSpriteEvent {
 		// Fields
 		private Int32 fNewFrameIndex;
@@ -38,7 +37,6 @@ namespace BRITETIX.SpriteEngine1 {
 				fNewFrameIndex = value;
 			}
 		}
-			[System.Runtime.InteropServices.StructLayoutAttribute(System.Runtime.InteropServices.LayoutKind.Auto, CharSet=System.Runtime.InteropServices.CharSet.Auto)]
 			public new class MetaClass: OneTimeSpriteEvent.MetaClass{
 				protected internal MetaClass():base(){}
 				public static new MetaClass Instance {
