@@ -6,7 +6,6 @@ using System.Diagnostics;
 
 namespace BRITETIX
 {
-    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto, CharSet = System.Runtime.InteropServices.CharSet.Auto)]
     public static class StreamUtilities
     {
         public static long CopyStreamDataToStream(Stream SourceStream, Stream DestinationStream, long BytesToCopy, Int32 IntermediaryBufferSize)
@@ -35,7 +34,7 @@ namespace BRITETIX
                 // The cast fits in an int because the minimum never exceeds
                 // IntermediaryBufferSize; e.g. 20000 bytes with an 8192 buffer reads 8192, 8192,
                 // then 3616.
-                bytesToRead = (int)Math.Min((long)IntermediaryBufferSize, BytesToCopy);
+                bytesToRead = (int)Math.Min(IntermediaryBufferSize, BytesToCopy);
                 bytesRead = SourceStream.Read(buffer, 0, bytesToRead);
                 // A zero-byte read means the source ended, so fewer than BytesToCopy bytes may be
                 // copied; callers should check the returned total.
