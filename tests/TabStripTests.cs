@@ -8,7 +8,7 @@ using BRITETIX.TabStrip;
 using Xunit;
 using static EngineHost;
 
-// 020: the TabStrip on a form, skinned from the example's skin files.
+// BRITETIX/TabStrip: the TabStrip on a form, skinned from the example's skin files.
 public class TabStripTests
 {
     static readonly Color Unselected = Color.FromArgb(150, 150, 150), Over = Color.FromArgb(120, 170, 230), Selected = Color.FromArgb(250, 250, 250);

@@ -1,4 +1,4 @@
-// An example of 020's TabStrip: tabs in two tab sets, skinned from the PNG files in Skin/, and
+// An example of the TabStrip in BRITETIX/TabStrip: tabs in two tab sets, skinned from the PNG files in Skin/, and
 // one extra button that switches between the sets. The label below lists the events raised.
 using System;
 using System.Drawing;

@@ -850,9 +850,9 @@ namespace BRITETIX.TabStrip
         /// </summary>
         private bool PixelInDrawArea(Bitmap Bitmap, Rectangle DestRect, Rectangle SourceRect, Point MousePoint, bool SimpleRectangular)
         {
-            bool xy = DestRect.Contains(MousePoint);
-            if (SimpleRectangular || !xy)
-                return xy;
+            bool InDestRect = DestRect.Contains(MousePoint);
+            if (SimpleRectangular || !InDestRect)
+                return InDestRect;
             if (DestRect.Width == 0 || DestRect.Height == 0)
                 return false;
 
