@@ -1,4 +1,4 @@
-/* Stand-in for WallpaperUnmanaged.dll, the native library that 021_BRITETIX's Wallpaper calls
+/* Stand-in for WallpaperUnmanaged.dll, the native library that BRITETIX/Wallpaper.cs calls
  * to change the Windows desktop. The desktop is not rebuilt: this stand-in desktop keeps the
  * image file, style and position it was given in the text file "wallpaper" in the user's
  * config folder (XDG_CONFIG_HOME, else ~/.config), one "name=value" line each, so a caller can

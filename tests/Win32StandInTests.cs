@@ -7,7 +7,7 @@ using BRITETIX.WindowsAPI;
 using Xunit;
 
 // 022 and BRITETIX/SystemUtilities over the Windows API stand-in, and the jobs that rest on it: BRITETIX's Stopwatch,
-// BRITETIX's FeatureUnlocker and 021's Wallpaper.
+// BRITETIX's FeatureUnlocker and Wallpaper.
 public class Win32StandInTests
 {
     static string WallpaperState()

@@ -2,7 +2,7 @@
 //   Utilities <input.csv> <output.csv> <wallpaper image> [LANGUAGE:<name>]
 // reads the CSV file value by value (BRITETIX CsvReader) and writes it back out (BRITETIX CsvWriter),
 // prints text by id in the chosen language from languages.csv (BRITETIX Loc), sets and reads back a
-// feature flag (BRITETIX FeatureUnlocker) and sets the wallpaper (021 Wallpaper).
+// feature flag (BRITETIX FeatureUnlocker) and sets the wallpaper (BRITETIX Wallpaper).
 using System;
 using System.IO;
 using System.Text;
