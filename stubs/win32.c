@@ -1,5 +1,5 @@
 /* Stand-in for the Windows system libraries kernel32.dll, user32.dll and shell32.dll that
- * 022_BRITETIXWindowsAPI calls through DllImport. Windows is the host these calls reach and is
+ * BRITETIX/WindowsAPI calls through DllImport. Windows is the host these calls reach and is
  * not rebuilt: this gives Mono on Linux the entry points the project calls, mapped to this
  * library by the dllmap entries in BRITETIX.dll.config. Strings arrive as UTF-8 (Mono's
  * marshalling of CharSet.Auto). */

@@ -6,8 +6,8 @@ using BRITETIX;
 using BRITETIX.WindowsAPI;
 using Xunit;
 
-// 022 and BRITETIX/SystemUtilities over the Windows API stand-in, and the jobs that rest on it: BRITETIX's Stopwatch,
-// BRITETIX's FeatureUnlocker and Wallpaper.
+// BRITETIX/WindowsAPI and BRITETIX/SystemUtilities over the Windows API stand-in, and the jobs that
+// rest on it: BRITETIX's Stopwatch, FeatureUnlocker and Wallpaper.
 public class Win32StandInTests
 {
     static string WallpaperState()

@@ -9,7 +9,6 @@ using BRITETIX.SystemUtilities;
 namespace BRITETIX.WindowsAPI
 {
   // SystemFunctions class.
-  [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public static class SystemFunctions
   {
     #region Internal structures

@@ -10,7 +10,6 @@ using BRITETIX.SystemUtilities;
 namespace BRITETIX.WindowsAPI
 {
   // Windows Error API class.
-  [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public static class Errors
   {
     #region Internal structures

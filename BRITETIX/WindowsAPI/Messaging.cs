@@ -9,7 +9,6 @@ using BRITETIX.SystemUtilities;
 namespace BRITETIX.WindowsAPI
 {
   // Windows Messaging API class
-  [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
   public static class Messaging
   {
     // Constants
