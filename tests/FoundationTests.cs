@@ -10,7 +10,7 @@ using BRITETIX;
 using BRITETIX.GenericTypes;
 using Xunit;
 
-// The foundation libraries: those in BRITETIX/ and BRITETIX/GenericTypes/, and 023.
+// The foundation libraries in BRITETIX/ and BRITETIX/GenericTypes/.
 public class FoundationTests
 {
     class Counted : IDisposable

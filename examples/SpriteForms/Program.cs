@@ -1,5 +1,5 @@
-// An example of the application forms in BRITETIX/: title pages, then a menu page with exit, help and play
-// buttons, help pages and goodbye pages. Play shows one screen in which a sprite is moved,
+// An example of the application forms in BRITETIX/: title pages, then a menu page with exit, help
+// and play buttons, help pages and goodbye pages. Play shows one screen in which a sprite is moved,
 // rotated and recoloured by timeline events; a click there returns to the menu.
 using System;
 using System.Drawing;

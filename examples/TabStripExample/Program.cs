@@ -1,5 +1,5 @@
-// An example of the TabStrip in BRITETIX/TabStrip: tabs in two tab sets, skinned from the PNG files in Skin/, and
-// one extra button that switches between the sets. The label below lists the events raised.
+// An example of the TabStrip in BRITETIX/TabStrip: tabs in two tab sets, skinned from the PNG
+// files in Skin/, and one extra button that switches between the sets. The label below lists the events raised.
 using System;
 using System.Drawing;
 using System.IO;

@@ -1,8 +1,8 @@
-// An example of four library folders used the way a caller uses them:
+// An example of four of BRITETIX's utilities used the way a caller uses them:
 //   Utilities <input.csv> <output.csv> <wallpaper image> [LANGUAGE:<name>]
-// reads the CSV file value by value (BRITETIX CsvReader) and writes it back out (BRITETIX CsvWriter),
-// prints text by id in the chosen language from languages.csv (BRITETIX Loc), sets and reads back a
-// feature flag (BRITETIX FeatureUnlocker) and sets the wallpaper (BRITETIX Wallpaper).
+// reads the CSV file value by value (CsvReader) and writes it back out (CsvWriter), prints text
+// by id in the chosen language from languages.csv (Loc), sets and reads back a feature flag
+// (FeatureUnlocker) and sets the wallpaper (Wallpaper).
 using System;
 using System.IO;
 using System.Text;

@@ -1,10 +1,8 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Xml;
 using System.Collections.Generic;
 
 namespace BRITETIX {
-	[StructLayout(LayoutKind.Auto, CharSet=CharSet.Auto)]
 	public static class XmlUtilities {
 		
 		public static char DefaultItemSeparator { get { return '/'; } }
