@@ -155,34 +155,34 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       protected
       override void OnUpdate( SpriteTimeEventArgs e )
       {
-         double q = 1.0;
+         double Fraction = 1.0;
          if ( Duration > 0 )
          {
-            // Progress fraction; with a non-positive Duration, q = 1 and the end colour is set
-            // immediately.
-            q = (double)( e.Time - StartTime ) / Duration;
+            // Progress fraction; with a non-positive Duration, Fraction = 1 and the end colour is
+            // set immediately.
+            Fraction = (double)( e.Time - StartTime ) / Duration;
          }
          // Each channel is interpolated in double and cast back to float; the extra braces only
          // scope the delta variables.
          float A;
          {
             float d_A = EndA - StartA;
-            A = (float)(StartA + q * d_A);
+            A = (float)(StartA + Fraction * d_A);
          };
          float R;
          {
             float d_R = EndR - StartR;
-            R = (float)( StartR + q * d_R );
+            R = (float)( StartR + Fraction * d_R );
          };
          float G;
          {
             float d_G = EndG - StartG;
-            G = (float)( StartG + q * d_G );
+            G = (float)( StartG + Fraction * d_G );
          };
          float B;
          {
             float d_B = EndB - StartB;
-            B = (float)( StartB + q * d_B );
+            B = (float)( StartB + Fraction * d_B );
          };
          // All four channels are set in one call, so every update sees a single consistent colour.
          Sprite.SetARGB( A, R, G, B );
@@ -206,22 +206,22 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
             {
                // A muted start means part of the span has already passed; the colour is
                // back-extrapolated only when time remains.
-               long timePeriod = EndTime - UnmutedStartTime;
-               if ( timePeriod > 0 )
+               long RemainingTime = EndTime - UnmutedStartTime;
+               if ( RemainingTime > 0 )
                {
                   // Each delta is scaled by Duration/remaining. Example: Duration 100, 50
                   // remaining, alpha 0.8, end 1: delta 0.2 * 2 = 0.4, start = 0.6; starts may
                   // leave the 0 to 1 range.
-                  float q = (float)Duration / timePeriod;
+                  float Stretch = (float)Duration / RemainingTime;
                   float d_A, d_R, d_G, d_B;
                   d_A = EndA - StartA;
                   d_R = EndR - StartR;
                   d_G = EndG - StartG;
                   d_B = EndB - StartB;
-                  d_A *= q;
-                  d_R *= q;
-                  d_G *= q;
-                  d_B *= q;
+                  d_A *= Stretch;
+                  d_R *= Stretch;
+                  d_G *= Stretch;
+                  d_B *= Stretch;
                   StartA = EndA - d_A;
                   StartR = EndR - d_R;
                   StartG = EndG - d_G;

@@ -25,15 +25,15 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       protected
       override void OnUpdate( SpriteTimeEventArgs e )
       {
-         double q = 1.0;
+         double Fraction = 1.0;
          if ( Duration > 0 )
          {
             // Fraction of Duration elapsed since StartTime; it is 1 when Duration is not positive,
             // so the end height is applied at once.
-            q = (double)( e.Time - StartTime ) / Duration;
+            Fraction = (double)( e.Time - StartTime ) / Duration;
          }
          double d_height = fEndHeight - fStartHeight;
-         Sprite.Height = fStartHeight + q * d_height;
+         Sprite.Height = fStartHeight + Fraction * d_height;
          base.OnUpdate( e );
       }
 
@@ -51,15 +51,15 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
             {
                // A muted start means part of the span has already passed; only EndTime -
                // UnmutedStartTime remains to play.
-               long timePeriod = EndTime - UnmutedStartTime;
-               if ( timePeriod > 0 )
+               long RemainingTime = EndTime - UnmutedStartTime;
+               if ( RemainingTime > 0 )
                {
                   double d_height = fEndHeight - fStartHeight;
                   // Back-extrapolate the start so that the full-Duration interpolation hits the
                   // current height now. Example: Duration 80, 40 remaining, height 10, end 30:
                   // delta 20 * 2 = 40, start = -10.
-                  double q = (double)Duration / timePeriod;
-                  d_height *= q;
+                  double Stretch = (double)Duration / RemainingTime;
+                  d_height *= Stretch;
                   fStartHeight = fEndHeight - d_height;
                }
             }

@@ -25,15 +25,15 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       protected
       override void OnUpdate( SpriteTimeEventArgs e )
       {
-         double q = 1.0;
+         double Fraction = 1.0;
          if ( Duration > 0 )
          {
-            // Fraction of Duration elapsed; q stays 1 for a non-positive Duration, which applies
-            // the end HeightScale at once.
-            q = (double)( e.Time - StartTime ) / Duration;
+            // Fraction of Duration elapsed; Fraction stays 1 for a non-positive Duration, which
+            // applies the end HeightScale at once.
+            Fraction = (double)( e.Time - StartTime ) / Duration;
          }
          double d_height = fEndHeightScale - fStartHeightScale;
-         Sprite.HeightScale = fStartHeightScale + q * d_height;
+         Sprite.HeightScale = fStartHeightScale + Fraction * d_height;
          base.OnUpdate( e );
       }
 
@@ -49,14 +49,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
             if ( StartMutePeriod > 0 )
             {
                // After a muted start, only EndTime - UnmutedStartTime of the span is left.
-               long timePeriod = EndTime - UnmutedStartTime;
-               if ( timePeriod > 0 )
+               long RemainingTime = EndTime - UnmutedStartTime;
+               if ( RemainingTime > 0 )
                {
                   double d_height = fEndHeightScale - fStartHeightScale;
                   // Example: Duration 40, 10 remaining, scale 2, end 1: delta -1 * 4 = -4, start =
                   // 5, giving 2 at the unmuted point.
-                  double q = (double)Duration / timePeriod;
-                  d_height *= q;
+                  double Stretch = (double)Duration / RemainingTime;
+                  d_height *= Stretch;
                   fStartHeightScale = fEndHeightScale - d_height;
                }
             }

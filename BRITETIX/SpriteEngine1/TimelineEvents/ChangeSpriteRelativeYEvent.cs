@@ -28,16 +28,16 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
          // Progress fraction from 0 at StartTime to 1 at the end; with a zero or negative Duration
          // it stays 1, so the sprite jumps straight to the final offset and no division by zero
          // occurs.
-         double q = 1.0;
+         double Fraction = 1.0;
          if ( Duration > 0 )
          {
-            // Example: StartTime 100, Duration 50, e.Time 125 gives q = 0.5. The long difference
-            // is cast to double first so the division is not integer division.
-            q = (double)( e.Time - StartTime ) / Duration;
+            // Example: StartTime 100, Duration 50, e.Time 125 gives Fraction = 0.5. The long
+            // difference is cast to double first so the division is not integer division.
+            Fraction = (double)( e.Time - StartTime ) / Duration;
          }
          // Y is always recomputed from the captured StartY rather than added to the current Y, so
          // repeated updates never accumulate drift.
-         Sprite.Y = StartY + q * OffsetY;
+         Sprite.Y = StartY + Fraction * OffsetY;
          base.OnUpdate( e );
       }
 

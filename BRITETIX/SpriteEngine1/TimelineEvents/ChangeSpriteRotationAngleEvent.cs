@@ -25,13 +25,13 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       protected
       override void OnUpdate( SpriteTimeEventArgs e )
       {
-         double q = 1.0;
+         double Fraction = 1.0;
          if ( Duration > 0 )
          {
-            q = (double)( e.Time - StartTime ) / Duration;
+            Fraction = (double)( e.Time - StartTime ) / Duration;
          }
          double d_angle = fEndRotationAngle - fStartRotationAngle;
-         Sprite.RotationAngle = fStartRotationAngle + q * d_angle;
+         Sprite.RotationAngle = fStartRotationAngle + Fraction * d_angle;
          base.OnUpdate( e );
       }
 
@@ -45,12 +45,12 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
             fStartRotationAngle = Sprite.RotationAngle;
             if ( StartMutePeriod > 0 )
             {
-               long timePeriod = EndTime - UnmutedStartTime;
-               if ( timePeriod > 0 )
+               long RemainingTime = EndTime - UnmutedStartTime;
+               if ( RemainingTime > 0 )
                {
                   double d_angle = fEndRotationAngle - fStartRotationAngle;
-                  double q = (double)Duration / timePeriod;
-                  d_angle *= q;
+                  double Stretch = (double)Duration / RemainingTime;
+                  d_angle *= Stretch;
                   fStartRotationAngle = fEndRotationAngle - d_angle;
                }
             }

@@ -39,18 +39,18 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       protected
       override void OnUpdate( SpriteTimeEventArgs e )
       {
-         double q = 1.0;
+         double Fraction = 1.0;
          if ( Duration > 0 )
          {
-            // Example: Duration 200, e.Time - StartTime = 50 gives q = 0.25; with Duration 0 or
-            // less, q stays 1 and the end size is applied at once.
-            q = (double)( e.Time - StartTime ) / Duration;
+            // Example: Duration 200, e.Time - StartTime = 50 gives Fraction = 0.25; with Duration 0
+            // or less, Fraction stays 1 and the end size is applied at once.
+            Fraction = (double)( e.Time - StartTime ) / Duration;
          }
          double d_width = fEndWidth - fStartWidth;
          double d_height = fEndHeight - fStartHeight;
-         // Both axes share one q, so width and height reach their end values together.
-         Sprite.Width = fStartWidth + q * d_width;
-         Sprite.Height = fStartHeight + q * d_height;
+         // Both axes share one Fraction, so width and height reach their end values together.
+         Sprite.Width = fStartWidth + Fraction * d_width;
+         Sprite.Height = fStartHeight + Fraction * d_height;
          base.OnUpdate( e );
       }
 
@@ -69,8 +69,8 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
             {
                // When the start was muted, the sprite is picked up partway through and only the
                // time from UnmutedStartTime to EndTime remains.
-               long timePeriod = EndTime - UnmutedStartTime;
-               if ( timePeriod > 0 )
+               long RemainingTime = EndTime - UnmutedStartTime;
+               if ( RemainingTime > 0 )
                {
                   double d_width = fEndWidth - fStartWidth;
                   double d_height = fEndHeight - fStartHeight;
@@ -78,10 +78,10 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
                   // full Duration, the line passes through the current size at the unmuted start.
                   // Example: Duration 100, 50 remaining, current 20, end 40: delta 20 * 2 = 40,
                   // start = 0.
-                  double q = (double)Duration / timePeriod;
-                  d_width *= q;
+                  double Stretch = (double)Duration / RemainingTime;
+                  d_width *= Stretch;
                   fStartWidth = fEndWidth - d_width;
-                  d_height *= q;
+                  d_height *= Stretch;
                   fStartHeight = fEndHeight - d_height;
                }
             }

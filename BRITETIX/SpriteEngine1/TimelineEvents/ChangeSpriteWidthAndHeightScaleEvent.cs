@@ -43,19 +43,19 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       protected
       override void OnUpdate( SpriteTimeEventArgs e )
       {
-         double q = 1.0;
+         double Fraction = 1.0;
          if ( Duration > 0 )
          {
-            // q is 0 at StartTime and 1 at the end; when Duration is not positive, q stays 1 and
-            // the end scales are set immediately.
-            q = (double)( e.Time - StartTime ) / Duration;
+            // Fraction is 0 at StartTime and 1 at the end; when Duration is not positive, Fraction
+            // stays 1 and the end scales are set immediately.
+            Fraction = (double)( e.Time - StartTime ) / Duration;
          }
          double d_width = fEndWidthScale - fStartWidthScale;
          double d_height = fEndHeightScale - fStartHeightScale;
-         // Both scales use the same q so the sprite grows or shrinks uniformly in time, even when
-         // the two deltas differ.
-         Sprite.WidthScale = fStartWidthScale + q * d_width;
-         Sprite.HeightScale = fStartHeightScale + q * d_height;
+         // Both scales use the same Fraction so the sprite grows or shrinks uniformly in time, even
+         // when the two deltas differ.
+         Sprite.WidthScale = fStartWidthScale + Fraction * d_width;
+         Sprite.HeightScale = fStartHeightScale + Fraction * d_height;
          base.OnUpdate( e );
       }
 
@@ -74,18 +74,18 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
             {
                // With a muted start, only EndTime - UnmutedStartTime remains; the adjustment below
                // is skipped when that is not positive.
-               long timePeriod = EndTime - UnmutedStartTime;
-               if ( timePeriod > 0 )
+               long RemainingTime = EndTime - UnmutedStartTime;
+               if ( RemainingTime > 0 )
                {
                   double d_width = fEndWidthScale - fStartWidthScale;
                   double d_height = fEndHeightScale - fStartHeightScale;
                   // Stretch each remaining delta by Duration/remaining so the linear path over
                   // Duration passes through the current scale. Example: Duration 60, 30 remaining,
                   // scale 1.5, end 2: delta 0.5 * 2 = 1, start = 1.
-                  double q = (double)Duration / timePeriod;
-                  d_width *= q;
+                  double Stretch = (double)Duration / RemainingTime;
+                  d_width *= Stretch;
                   fStartWidthScale = fEndWidthScale - d_width;
-                  d_height *= q;
+                  d_height *= Stretch;
                   fStartHeightScale = fEndHeightScale - d_height;
                }
             }

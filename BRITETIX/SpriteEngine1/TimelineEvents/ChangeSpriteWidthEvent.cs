@@ -25,15 +25,15 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       protected
       override void OnUpdate( SpriteTimeEventArgs e )
       {
-         double q = 1.0;
+         double Fraction = 1.0;
          if ( Duration > 0 )
          {
-            // Cast before dividing to avoid integer division; q = 1 when Duration is not positive,
-            // so the end width is applied immediately.
-            q = (double)( e.Time - StartTime ) / Duration;
+            // Cast before dividing to avoid integer division; Fraction = 1 when Duration is not
+            // positive, so the end width is applied immediately.
+            Fraction = (double)( e.Time - StartTime ) / Duration;
          }
          double d_width = fEndWidth - fStartWidth;
-         Sprite.Width = fStartWidth + q * d_width;
+         Sprite.Width = fStartWidth + Fraction * d_width;
          base.OnUpdate( e );
       }
 
@@ -51,14 +51,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
             {
                // Only the part of the span after the muted period is left to play; a zero or
                // negative remainder leaves the captured width unchanged.
-               long timePeriod = EndTime - UnmutedStartTime;
-               if ( timePeriod > 0 )
+               long RemainingTime = EndTime - UnmutedStartTime;
+               if ( RemainingTime > 0 )
                {
                   double d_width = fEndWidth - fStartWidth;
                   // The delta is scaled by Duration/remaining, giving a virtual start. Example:
                   // Duration 100, 25 remaining, width 30, end 50: delta 20 * 4 = 80, start = -30.
-                  double q = (double)Duration / timePeriod;
-                  d_width *= q;
+                  double Stretch = (double)Duration / RemainingTime;
+                  d_width *= Stretch;
                   fStartWidth = fEndWidth - d_width;
                }
             }

@@ -25,15 +25,15 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
       protected
       override void OnUpdate( SpriteTimeEventArgs e )
       {
-         double q = 1.0;
+         double Fraction = 1.0;
          if ( Duration > 0 )
          {
-            // The elapsed time is cast to double before dividing; q = 1 when Duration is not
+            // The elapsed time is cast to double before dividing; Fraction = 1 when Duration is not
             // positive.
-            q = (double)( e.Time - StartTime ) / Duration;
+            Fraction = (double)( e.Time - StartTime ) / Duration;
          }
          double d_width = fEndWidthScale - fStartWidthScale;
-         Sprite.WidthScale = fStartWidthScale + q * d_width;
+         Sprite.WidthScale = fStartWidthScale + Fraction * d_width;
          base.OnUpdate( e );
       }
 
@@ -50,14 +50,14 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
             {
                // Only the time after the muted period remains; the back-extrapolation below needs
                // a positive remainder.
-               long timePeriod = EndTime - UnmutedStartTime;
-               if ( timePeriod > 0 )
+               long RemainingTime = EndTime - UnmutedStartTime;
+               if ( RemainingTime > 0 )
                {
                   double d_width = fEndWidthScale - fStartWidthScale;
                   // Example: Duration 100, 50 remaining, scale 0.5, end 1: delta 0.5 * 2 = 1,
                   // start = 0, so the curve passes 0.5 at its midpoint.
-                  double q = (double)Duration / timePeriod;
-                  d_width *= q;
+                  double Stretch = (double)Duration / RemainingTime;
+                  d_width *= Stretch;
                   fStartWidthScale = fEndWidthScale - d_width;
                }
             }

@@ -42,8 +42,8 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 			{
 				Fraction = (double)(e.Time - StartTime) / (double)Duration;
 			}
-			double DistanceX = this.fEndX - this.fStartX;
-			this.Sprite.X = this.fStartX + Fraction * DistanceX;
+			double d_X = this.fEndX - this.fStartX;
+			this.Sprite.X = this.fStartX + Fraction * d_X;
 			base.OnUpdate(e);
 		}
 
@@ -62,9 +62,9 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 					if (RemainingTime > 0L)
 					{
 						double Stretch = (double)Duration / (double)RemainingTime;
-						double DistanceX = this.fEndX - this.fStartX;
-						DistanceX *= Stretch;
-						this.fStartX = this.fEndX - DistanceX;
+						double d_X = this.fEndX - this.fStartX;
+						d_X *= Stretch;
+						this.fStartX = this.fEndX - d_X;
 					}
 				}
 			}

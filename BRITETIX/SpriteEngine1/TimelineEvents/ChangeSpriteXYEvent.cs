@@ -71,10 +71,10 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 				// Times past the end are not clamped, so the fraction can exceed 1.
 				Fraction = (double)(e.Time - StartTime) / (double)Duration;
 			}
-			double DistanceX = this.fEndX - this.fStartX;
-			double DistanceY = this.fEndY - this.fStartY;
-			this.Sprite.X = this.fStartX + Fraction * DistanceX;
-			this.Sprite.Y = this.fStartY + Fraction * DistanceY;
+			double d_X = this.fEndX - this.fStartX;
+			double d_Y = this.fEndY - this.fStartY;
+			this.Sprite.X = this.fStartX + Fraction * d_X;
+			this.Sprite.Y = this.fStartY + Fraction * d_Y;
 			base.OnUpdate(e);
 		}
 
@@ -98,12 +98,12 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 					if (RemainingTime > 0L)
 					{
 						double Stretch = (double)Duration / (double)RemainingTime;
-						double DistanceX = this.fEndX - this.fStartX;
-						DistanceX *= Stretch;
-						this.fStartX = this.fEndX - DistanceX;
-						double DistanceY = this.fEndY - this.fStartY;
-						DistanceY *= Stretch;
-						this.fStartY = this.fEndY - DistanceY;
+						double d_X = this.fEndX - this.fStartX;
+						d_X *= Stretch;
+						this.fStartX = this.fEndX - d_X;
+						double d_Y = this.fEndY - this.fStartY;
+						d_Y *= Stretch;
+						this.fStartY = this.fEndY - d_Y;
 					}
 				}
 			}

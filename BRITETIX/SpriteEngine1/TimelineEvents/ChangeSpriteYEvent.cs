@@ -42,8 +42,8 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 			{
 				Fraction = (double)(e.Time - StartTime) / (double)Duration;
 			}
-			double DistanceY = this.fEndY - this.fStartY;
-			this.Sprite.Y = this.fStartY + Fraction * DistanceY;
+			double d_Y = this.fEndY - this.fStartY;
+			this.Sprite.Y = this.fStartY + Fraction * d_Y;
 			base.OnUpdate(e);
 		}
 
@@ -62,9 +62,9 @@ namespace BRITETIX.SpriteEngine1.TimelineEvents
 					if (RemainingTime > 0L)
 					{
 						double Stretch = (double)Duration / (double)RemainingTime;
-						double DistanceY = this.fEndY - this.fStartY;
-						DistanceY *= Stretch;
-						this.fStartY = this.fEndY - DistanceY;
+						double d_Y = this.fEndY - this.fStartY;
+						d_Y *= Stretch;
+						this.fStartY = this.fEndY - d_Y;
 					}
 				}
 			}
