@@ -582,17 +582,17 @@ namespace Jigsaw
       int i = 1;
       while (true)
       {
-        string s = Prefix + " " + i.ToString();
-        string s2 = GetGraphicsFilename(s, false);
-        if (s2 == "")
+        string FilenameWithoutExtension = Prefix + " " + i.ToString();
+        string Filename = GetGraphicsFilename(FilenameWithoutExtension, false);
+        if (Filename == "")
         {
           // Numbering starts at 1 and stops at the first gap. With "Help 1", "Help 2" and "Help
           // 4", only the first two are used. Only the exit screens may be missing altogether.
           if ((i == 1) && ErrorIfNoScreensFound)
-            throw new Exception(@"No graphic file found matching pattern """ + s + @".*""");
+            throw new Exception(@"No graphic file found matching pattern """ + FilenameWithoutExtension + @".*""");
           break;
         }
-        AList.Add(s2);
+        AList.Add(Filename);
         ++i;
       }
     }
@@ -2178,7 +2178,7 @@ namespace Jigsaw
       double PieceCentreY;
 
       // "Outward" moves the piece away from the centre of the completed-puzzle area. Example: area
-      // centre X 512 and piece centre X 300 give a negative v, so the piece moves left.
+      // centre X 512 and piece centre X 300 give a negative Amount, so the piece moves left.
       PuzzleCentreX = ScreenAreaOccupiedByCompletedPuzzle.X + ScreenAreaOccupiedByCompletedPuzzle.Width / 2;
       PuzzleCentreY = ScreenAreaOccupiedByCompletedPuzzle.Y + ScreenAreaOccupiedByCompletedPuzzle.Height / 2;
       PieceCentreX = Piece.Width / 2 + Piece.X;
@@ -2216,91 +2216,91 @@ namespace Jigsaw
         Timeline.Events.Add(BringEvent);
       }
 
-      double v;
+      double Amount;
 
-      if (PolicyItemIsThis("offset x", out v, PolicyItem))
+      if (PolicyItemIsThis("offset x", out Amount, PolicyItem))
       {
         PointF XY = Piece.XY;
         // Offsets are in units of pieces. "offset x 1.5" with a piece width of 100 moves the piece
         // 150 at once. The "move" items animate the same distance over 300 ms.
-        XY.X = (float)(XY.X + v * PieceSizeInCurrentPuzzle.Width);
+        XY.X = (float)(XY.X + Amount * PieceSizeInCurrentPuzzle.Width);
         Piece.XY = XY;
       }
 
-      if (PolicyItemIsThis("offset y", out v, PolicyItem))
+      if (PolicyItemIsThis("offset y", out Amount, PolicyItem))
       {
         PointF XY = Piece.XY;
-        XY.Y = (float)(XY.Y + v * PieceSizeInCurrentPuzzle.Height);
+        XY.Y = (float)(XY.Y + Amount * PieceSizeInCurrentPuzzle.Height);
         Piece.XY = XY;
       }
 
-      if (PolicyItemIsThis("offset x outward", out v, PolicyItem))
+      if (PolicyItemIsThis("offset x outward", out Amount, PolicyItem))
       {
-        v = Math.Abs(v);
+        Amount = Math.Abs(Amount);
         if (PuzzleCentreX > PieceCentreX)
-          v = -v;
+          Amount = -Amount;
         PointF XY = Piece.XY;
-        XY.X = (float)(XY.X + v * PieceSizeInCurrentPuzzle.Width);
+        XY.X = (float)(XY.X + Amount * PieceSizeInCurrentPuzzle.Width);
         Piece.XY = XY;
       }
 
-      if (PolicyItemIsThis("offset y outward", out v, PolicyItem))
+      if (PolicyItemIsThis("offset y outward", out Amount, PolicyItem))
       {
-        v = Math.Abs(v);
+        Amount = Math.Abs(Amount);
         if (PuzzleCentreY > PieceCentreY)
-          v = -v;
+          Amount = -Amount;
         PointF XY = Piece.XY;
-        XY.Y = (float)(XY.Y + v * PieceSizeInCurrentPuzzle.Height);
+        XY.Y = (float)(XY.Y + Amount * PieceSizeInCurrentPuzzle.Height);
         Piece.XY = XY;
       }
 
-      if (PolicyItemIsThis("move x", out v, PolicyItem))
+      if (PolicyItemIsThis("move x", out Amount, PolicyItem))
       {
         var MoveEvent = new ChangeSpriteXEvent();
         MoveEvent.Sprite = Piece;
         MoveEvent.StartX = Piece.XY.X;
-        MoveEvent.EndX = Piece.XY.X + v * PieceSizeInCurrentPuzzle.Width;
+        MoveEvent.EndX = Piece.XY.X + Amount * PieceSizeInCurrentPuzzle.Width;
         MoveEvent.StartTime = Time;
         MoveEvent.Duration = 300;
         Timeline.Events.Add(MoveEvent);
       }
 
-      if (PolicyItemIsThis("move y", out v, PolicyItem))
+      if (PolicyItemIsThis("move y", out Amount, PolicyItem))
       {
         var MoveEvent = new ChangeSpriteYEvent();
         MoveEvent.Sprite = Piece;
         MoveEvent.StartY = Piece.XY.Y;
-        MoveEvent.EndY = Piece.XY.Y + v * PieceSizeInCurrentPuzzle.Height;
+        MoveEvent.EndY = Piece.XY.Y + Amount * PieceSizeInCurrentPuzzle.Height;
         MoveEvent.StartTime = Time;
         MoveEvent.Duration = 300;
         Timeline.Events.Add(MoveEvent);
       }
 
-      if (PolicyItemIsThis("move x outward", out v, PolicyItem))
+      if (PolicyItemIsThis("move x outward", out Amount, PolicyItem))
       {
-        v = Math.Abs(v);
+        Amount = Math.Abs(Amount);
         if (PuzzleCentreX > PieceCentreX)
-          v = -v;
+          Amount = -Amount;
 
         var MoveEvent = new ChangeSpriteXEvent();
         MoveEvent.Sprite = Piece;
         MoveEvent.StartX = Piece.XY.X;
-        MoveEvent.EndX = Piece.XY.X + v * PieceSizeInCurrentPuzzle.Width;
+        MoveEvent.EndX = Piece.XY.X + Amount * PieceSizeInCurrentPuzzle.Width;
         MoveEvent.StartTime = Time;
         MoveEvent.Duration = 300;
         Timeline.Events.Add(MoveEvent);
       }
 
-      if (PolicyItemIsThis("move y outward", out v, PolicyItem))
+      if (PolicyItemIsThis("move y outward", out Amount, PolicyItem))
       {
-        v = Math.Abs(v);
+        Amount = Math.Abs(Amount);
         if (PuzzleCentreY > PieceCentreY)
-          v = -v;
+          Amount = -Amount;
 
         var MoveEvent = new ChangeSpriteYEvent();
         MoveEvent.Sprite = Piece;
         MoveEvent.StartY = Piece.XY.Y;
-        MoveEvent.EndY = Piece.XY.Y + v * PieceSizeInCurrentPuzzle.Height;
+        MoveEvent.EndY = Piece.XY.Y + Amount * PieceSizeInCurrentPuzzle.Height;
         MoveEvent.StartTime = Time;
         MoveEvent.Duration = 300;
         Timeline.Events.Add(MoveEvent);
@@ -2312,45 +2312,45 @@ namespace Jigsaw
       // down-left, up, right, down, left. A target is taken if no piece sits at exactly that
       // point. If all eight are taken, a random non-zero direction is used even if that spot is
       // occupied.
-      if (PolicyItemIsThis("move xy", out v, PolicyItem))
+      if (PolicyItemIsThis("move xy", out Amount, PolicyItem))
       {
-        Destination.X = (float)(Piece.X - v * PieceSizeInCurrentPuzzle.Width);
-        Destination.Y = (float)(Piece.Y - v * PieceSizeInCurrentPuzzle.Height);
+        Destination.X = (float)(Piece.X - Amount * PieceSizeInCurrentPuzzle.Width);
+        Destination.Y = (float)(Piece.Y - Amount * PieceSizeInCurrentPuzzle.Height);
         if (JigsawPieceExistsAtLocation(Destination))
         {
-          Destination.X = (float)(Piece.X + v * PieceSizeInCurrentPuzzle.Width);
-          Destination.Y = (float)(Piece.Y - v * PieceSizeInCurrentPuzzle.Height);
+          Destination.X = (float)(Piece.X + Amount * PieceSizeInCurrentPuzzle.Width);
+          Destination.Y = (float)(Piece.Y - Amount * PieceSizeInCurrentPuzzle.Height);
           if (JigsawPieceExistsAtLocation(Destination))
           {
-            Destination.X = (float)(Piece.X + v * PieceSizeInCurrentPuzzle.Width);
-            Destination.Y = (float)(Piece.Y + v * PieceSizeInCurrentPuzzle.Height);
+            Destination.X = (float)(Piece.X + Amount * PieceSizeInCurrentPuzzle.Width);
+            Destination.Y = (float)(Piece.Y + Amount * PieceSizeInCurrentPuzzle.Height);
             if (JigsawPieceExistsAtLocation(Destination))
             {
-              Destination.X = (float)(Piece.X - v * PieceSizeInCurrentPuzzle.Width);
-              Destination.Y = (float)(Piece.Y + v * PieceSizeInCurrentPuzzle.Height);
+              Destination.X = (float)(Piece.X - Amount * PieceSizeInCurrentPuzzle.Width);
+              Destination.Y = (float)(Piece.Y + Amount * PieceSizeInCurrentPuzzle.Height);
               if (JigsawPieceExistsAtLocation(Destination))
               {
                 Destination.X = (float)(Piece.X);
-                Destination.Y = (float)(Piece.Y - v * PieceSizeInCurrentPuzzle.Height);
+                Destination.Y = (float)(Piece.Y - Amount * PieceSizeInCurrentPuzzle.Height);
                 if (JigsawPieceExistsAtLocation(Destination))
                 {
-                  Destination.X = (float)(Piece.X + v * PieceSizeInCurrentPuzzle.Width);
+                  Destination.X = (float)(Piece.X + Amount * PieceSizeInCurrentPuzzle.Width);
                   Destination.Y = (float)(Piece.Y);
                   if (JigsawPieceExistsAtLocation(Destination))
                   {
                     Destination.X = (float)(Piece.X);
-                    Destination.Y = (float)(Piece.Y + v * PieceSizeInCurrentPuzzle.Height);
+                    Destination.Y = (float)(Piece.Y + Amount * PieceSizeInCurrentPuzzle.Height);
                     if (JigsawPieceExistsAtLocation(Destination))
                     {
-                      Destination.X = (float)(Piece.X - v * PieceSizeInCurrentPuzzle.Width);
+                      Destination.X = (float)(Piece.X - Amount * PieceSizeInCurrentPuzzle.Width);
                       Destination.Y = (float)(Piece.Y);
                       if (JigsawPieceExistsAtLocation(Destination))
                       {
                         // Each axis is -1, 0 or 1, and (0,0) is never returned, so the piece
                         // always moves.
                         PointF F = FindFirstNonZeroBetweenMinusOneAndOne();
-                        Destination.X = (float)(Piece.X + v * F.X * PieceSizeInCurrentPuzzle.Width);
-                        Destination.Y = (float)(Piece.Y + v * F.Y * PieceSizeInCurrentPuzzle.Height);
+                        Destination.X = (float)(Piece.X + Amount * F.X * PieceSizeInCurrentPuzzle.Width);
+                        Destination.Y = (float)(Piece.Y + Amount * F.Y * PieceSizeInCurrentPuzzle.Height);
                       }
                     }
                   }
