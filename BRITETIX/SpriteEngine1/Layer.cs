@@ -172,7 +172,7 @@ namespace BRITETIX.SpriteEngine1
             {
                 // Compares references, so an equal but distinct SpriteSpace still counts as a
                 // change.
-                if ((object)fSpriteSpace != (object)value)
+                if (fSpriteSpace != value)
                 {
                     fSpriteSpace = value;
                     SpriteEngine.InvalidateInternalBitmap();
