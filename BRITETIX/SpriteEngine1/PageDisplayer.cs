@@ -7,8 +7,6 @@ using System.IO;
 
 using BRITETIX.GenericTypes;
 
-using BRITETIX.GenericTypes;
-
 namespace BRITETIX.SpriteEngine1
   {
   /// <summary>
