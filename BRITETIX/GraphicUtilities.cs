@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 
 //Public drawing functions...
@@ -29,7 +28,7 @@ namespace BRITETIX
         //Use one of the overloaded DrawImage functions to draw images using methods that allow scaling and scale colors
         //Each drawing function can define the scaling method with either Rectangles or Paralellograms
 
-        public static void DrawImage(Graphics DestGraphics, Image SourceImage, RectangleF SourceRectangle, PointF[] DestParallelogram, [Optional]  [DefaultParameterValue(1)]  float A, [Optional]  [DefaultParameterValue(1)]  float R, [Optional]  [DefaultParameterValue(1)]  float G, [Optional]  [DefaultParameterValue(1)]  float B)
+        public static void DrawImage(Graphics DestGraphics, Image SourceImage, RectangleF SourceRectangle, PointF[] DestParallelogram, float A = 1, float R = 1, float G = 1, float B = 1)
         {
             ImageAttributes Attributes;
 
@@ -78,7 +77,7 @@ namespace BRITETIX
         }
 
 
-        public static void DrawImage(Graphics DestGraphics, Image SourceImage, RectangleF SourceRectangle, RectangleF DestRectangle, [Optional]  [DefaultParameterValue(1)] float A, [Optional]  [DefaultParameterValue(1)] float R, [Optional]  [DefaultParameterValue(1)] float G, [Optional]  [DefaultParameterValue(1)] float B)
+        public static void DrawImage(Graphics DestGraphics, Image SourceImage, RectangleF SourceRectangle, RectangleF DestRectangle, float A = 1, float R = 1, float G = 1, float B = 1)
         {
             // GDI+ takes upper-left, upper-right and lower-left in this order and derives the
             // fourth corner itself.
@@ -91,7 +90,7 @@ namespace BRITETIX
         }
 
 
-        public static void DrawImage(Graphics DestGraphics, Image SourceImage, PointF[] DestParallelogram, [Optional]  [DefaultParameterValue(1)]  float A, [Optional]  [DefaultParameterValue(1)]  float R, [Optional] [DefaultParameterValue(1)]  float G, [Optional]  [DefaultParameterValue(1)]  float B)
+        public static void DrawImage(Graphics DestGraphics, Image SourceImage, PointF[] DestParallelogram, float A = 1, float R = 1, float G = 1, float B = 1)
         {
             RectangleF SourceRectangleF = new RectangleF();
             SourceRectangleF.X = 0;
@@ -103,7 +102,7 @@ namespace BRITETIX
         }
 
 
-        public static void DrawImage(Graphics DestGraphics, Image SourceImage, RectangleF DestRectangle, [Optional] [DefaultParameterValue(1)]  float A, [Optional]  [DefaultParameterValue(1)]  float R, [Optional]  [DefaultParameterValue(1)]  float G, [Optional]  [DefaultParameterValue(1)]  float B)
+        public static void DrawImage(Graphics DestGraphics, Image SourceImage, RectangleF DestRectangle, float A = 1, float R = 1, float G = 1, float B = 1)
         {
             RectangleF SourceRectangle = new RectangleF();
             SourceRectangle.X = 0;
