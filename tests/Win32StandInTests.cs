@@ -78,6 +78,7 @@ public class Win32StandInTests
     {
         Assert.Equal("The file was not found.", BRITETIX.SystemUtilities.Errors.SysErrorMessage(2));
         Assert.Equal("", BRITETIX.SystemUtilities.Errors.SysErrorMessage(54321));
+        Assert.Equal(317u, BRITETIX.WindowsAPI.Errors.GetLastError());
         Exception e = Assert.ThrowsAny<Exception>(() => Messaging.RegisterWindowMessageRaisingExceptions(""));
         Assert.Equal("Operating system error:\r\nA parameter is not valid.", e.Message);
     }

@@ -30,7 +30,7 @@ namespace BRITETIX.WindowsAPI
     [DllImport("kernel32.dll", EntryPoint="GetLastError")]
     private extern static uint InternalGetLastError();
     // Generates the text string that corresponds to a specified error message.
-    [DllImport("kernel32.dll", EntryPoint="FormatMessage", CharSet=CharSet.Auto)]
+    [DllImport("kernel32.dll", EntryPoint="FormatMessage", CharSet=CharSet.Auto, SetLastError=true)]
     private extern static uint InternalFormatMessage(uint Flags, IntPtr Source, uint MessageID, uint LanguageID, StringBuilder OutputBuffer, uint Size, IntPtr Arguments);
 
     // Retrieves the calling thread's last-error code value.
